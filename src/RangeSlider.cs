@@ -1,4 +1,3 @@
-using FlexNA.Framework.Toolbox;
 using Microsoft.Xna.Framework;
 using System;
 

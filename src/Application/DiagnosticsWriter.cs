@@ -230,7 +230,7 @@ namespace FlexNA.Framework.Application
                     new Rectangle((int)Position.X, (int)Position.Y, Width, Height - 10),
                     null,
                     BackColor);
-                screen.Renderer2D.RenderString(Font, text, new Vector2(Position.X + 5, Position.Y + 5), ForeColor, 0.0f);
+                screen.Renderer2D.RenderString(Font, text, new Vector2(Position.X + 5, Position.Y + 5), ForeColor, 0.0f, Vector2.Zero, Vector2.One, SpriteEffects.None);
             }
             else // TextAlignment == Alignment.Right
             {

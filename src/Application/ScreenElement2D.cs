@@ -120,7 +120,7 @@ namespace FlexNA.Framework.Application
 
             switch(this.LayoutMode)
             {
-                case ImageLayoutModes.NoScale:
+                case ImageLayoutModes.None:
                     this.renderer2D.RenderSetOrigin(this.World.Origin);
                     this.renderer2D.RenderSetScale(this.World.Scale);
                     this.renderer2D.RenderTexture(_texture);

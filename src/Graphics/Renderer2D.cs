@@ -3,9 +3,7 @@ using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Audio;
 using FlexNA.Framework.Application;
-using FlexNA.Framework.Factories;
 
 namespace FlexNA.Framework.Graphics
 {

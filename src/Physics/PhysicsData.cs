@@ -1,5 +1,4 @@
 using System;
-using FlexNA.Framework.Chemistry;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

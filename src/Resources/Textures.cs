@@ -84,7 +84,7 @@ namespace FlexNA.Framework.Resources
             {
                 ResourceContentManager resourceContent = new ResourceContentManager(service, BuiltInContent.ResourceManager);
 
-                Textures.WhiteFillTexture = TextureCreationMethods.GetBlankTexture(FlexApp.CurrentGraphicsDevice, Color.White);
+                Textures.WhiteFillTexture = TextureCreationMethods.GetBlankTexture(FlexApp.CurrentGraphicsDevice, Color.White, 1);
                 // The names passed to Load must match the resource names held in BuiltInContent.
                 Textures.FlexNA_Icon = resourceContent.Load<Texture2D>("FlexNA_Icon");
                 Textures.FlexNA_Close_Button_On = resourceContent.Load<Texture2D>("FlexNA_Close_Button_On");

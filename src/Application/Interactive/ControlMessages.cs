@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using FlexNA.Framework.Graphics;
-using FlexNA.Framework.Application.System;
 
 namespace FlexNA.Framework.Application.Interactive {
 	/// <summary>

@@ -2,7 +2,6 @@ using System;
 
 using Microsoft.Xna.Framework;
 
-using FlexNA.Framework.Drawing;
 
 namespace FlexNA.Framework.Application.Interactive.Controls {
     /// <summary>

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Content;
 using FlexNA.Framework.Graphics;
 using FlexNA.Framework.Application;
 using FlexNA.Framework.Application._be;
-using FlexNA.Framework.Utilities;
 
 using WinKeys = System.Windows.Forms.Keys;
 using WinMouseEventArgs = System.Windows.Forms.MouseEventArgs;
@@ -1619,7 +1618,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 			{
 				renderer2D.Draw(part.LeftTexture, new Rectangle((int)pos.X, part.TopEdgeSize + offset.Top, part.LeftEdgeSize, innerHeight), tint);
 			}
-			if (control.Frame.LeftEdgeEnabled && control.Frame.TopEdgeEnabled || (wdw != null && wdw.WindowState == FlexWindow.States.Hidden))
+			if (control.Frame.LeftEdgeEnabled && control.Frame.TopEdgeEnabled || (wdw != null && wdw.WindowState == FlexWindowStates.Minimized))
 			{
 				renderer2D.Draw(part.LeftTopTexture, new Rectangle((int)pos.X, (int)pos.Y, part.LeftEdgeSize, part.TopEdgeSize), tint);
 			}

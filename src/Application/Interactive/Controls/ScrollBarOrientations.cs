@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FlexNA.Framework.Graphics;
-using FlexNA.Framework.Application.System;
 
 namespace FlexNA.Framework.Application.Interactive.Controls {
 	/// <summary>

@@ -1,12 +1,9 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Audio;
 using FlexNA.Framework.Graphics;
 using FlexNA.Framework;
-using FlexNA.Framework.Input;
 using FlexNA.Framework.Resources;
-using FlexNA.Framework.Settings;
 using FlexNA.Framework.Application.Interactive;
 using FlexNA.Framework.Application;
 
