@@ -21,6 +21,14 @@ namespace FlexNA.Framework.PostProcess
 		FullScreenBloom bloom;
 		GraphicsDevice graphicsDevice;
 
+		/// <summary>
+		/// The render target that the effects read; render the scene into it before applying one.
+		/// </summary>
+		public RenderTarget2D SourceTexture
+		{
+			get { return this.bloom.SourceTexture; }
+		}
+
 		public FullScreenEffectApplicator(GraphicsDevice device)
 		{
 			if (device == null)

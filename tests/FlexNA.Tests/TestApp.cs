@@ -26,6 +26,12 @@ namespace FlexNA.Tests
             if (this.build != null) this.build(this);
         }
 
+        /// <summary>Calls the protected SetStartupWindowLocation, as a subclass does.</summary>
+        public void PlaceWindowAt(System.Drawing.Point location)
+        {
+            this.SetStartupWindowLocation(location);
+        }
+
         /// <summary>Runs the given number of frames.</summary>
         public void Frames(int count = 1)
         {

@@ -13,7 +13,7 @@ namespace FlexNA.Framework.Application.Gaming
     /// selected one. Only ItemAdded is handled, so this dialog never removes an entry from the
     /// list.
     /// </summary>
-    class FlexWindowManagerDialog : FlexWindow
+    public class FlexWindowManagerDialog : FlexWindow
     {
         ListBox lbFlexWindows;
         Label lblWindowInfo;
@@ -113,6 +113,8 @@ namespace FlexNA.Framework.Application.Gaming
         /// </summary>
         internal override void Update(GameTime gameTime)
         {
+            base.Update(gameTime);
+
             // Also false when nothing is selected, which hides all three buttons.
             if (lbFlexWindows.SelectedItem is ControlItem<FlexWindow>)
             {

@@ -272,12 +272,12 @@ namespace FlexNA.Framework.Application.Interactive
 			Single closest = 1f;
 			FlexWindow closestFw = null;
 
-			// The window with the lowest ZOrder is the closest one and gets focus after a close.
-			// If the list is empty, or no ZOrder is below 1, closestFw stays null and nothing is
-			// focused.
+			// The window with the lowest ZOrder, other than the one just closed, is the closest one
+			// and gets focus after a close. If no other window has a ZOrder below 1, closestFw
+			// stays null and nothing is focused.
 			foreach (FlexWindow fw in this.ManagedFlexWindows)
 			{
-				if (fw.ZOrder < closest)
+				if (fw != closedWindow && fw.ZOrder < closest)
 				{
 					closest = fw.ZOrder;
 					closestFw = fw;
@@ -707,6 +707,23 @@ namespace FlexNA.Framework.Application.Interactive
 			Control.CheckGamepadButtonsAndFireEvents(
 				gpm,
 				this.OnGamepadButtonAction);
+
+			// As with the keyboard, a modal window takes the message alone.
+			if (this.ModalFlexWindow != null)
+			{
+				this.ModalFlexWindow.ProcessMessage(gpm);
+				return;
+			}
+
+			this.refreshUpdateList();
+
+			foreach (FlexWindow fw in this.fw_update_list)
+			{
+				if (fw.Enabled && fw.Visible)
+				{
+					fw.ProcessMessage(gpm);
+				}
+			}
 		}
 
 		private void handleKeyboardInput(GameTime gameTime)

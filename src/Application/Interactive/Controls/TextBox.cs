@@ -656,8 +656,8 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             {
                 FlexApp.WindowsForm.Cursor = Cursors.IBeam;
                 // Shifts hit-testing by a fraction of the I-beam cursor so clicks line up with its
-                // visual hotspot. The result uses integer division.
-                insertionPointHotspotOffset = new Point(Cursors.IBeam.Size.Width / Cursors.IBeam.HotSpot.X / 2, 0);
+                // visual hotspot. The result uses integer division; a hot spot at X 0 gives no shift.
+                insertionPointHotspotOffset = new Point(Cursors.IBeam.HotSpot.X == 0 ? 0 : Cursors.IBeam.Size.Width / Cursors.IBeam.HotSpot.X / 2, 0);
             }
         }
 

@@ -160,11 +160,10 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 
                 if (allAreFinished)
                 {
-                    // Both flags are inverted, so when either one was set both become false here
-                    // and further Update calls are skipped until a new TransitionOn or
-                    // TransitionOff.
-                    onStarted = !onStarted;
-                    offStarted = !offStarted;
+                    // Both flags are cleared, so further Update calls are skipped until a new
+                    // TransitionOn or TransitionOff.
+                    onStarted = false;
+                    offStarted = false;
                     IsTransitioning = false;
                     // Raised once, on the Update call where the last component reports Finished.
                     OnTransitionComplete(EventArgs.Empty);
