@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
-using Form = System.Windows.Forms.Form;
+using System.Windows.Forms;
+using Screen = FlexNA.Framework.Application.Interactive.Screen;
 using FlexNA.Framework.Application;
 using FlexNA.Framework.Application.Interactive;
 
@@ -43,6 +44,69 @@ namespace FlexNA.Tests
         {
             typeof(Form).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null)
                 .Invoke(FlexApp.WindowsForm, new object[] { e });
+        }
+
+        private static MouseEventArgs mouse(int x, int y, MouseButtons button = MouseButtons.None, int clicks = 0, int delta = 0)
+        {
+            return new MouseEventArgs(button, clicks, x, y, delta);
+        }
+
+        /// <summary>Moves the mouse there and lets it rest for some frames, so the controls under it are entered.</summary>
+        public void Move(int x, int y, int frames = 4)
+        {
+            Raise("OnMouseMove", mouse(x, y));
+            this.Frames(frames);
+        }
+
+        /// <summary>Presses the left button there; a frame polls it held.</summary>
+        public void Press(int x, int y)
+        {
+            Raise("OnMouseDown", mouse(x, y, MouseButtons.Left, 1));
+            this.Frames();
+        }
+
+        /// <summary>Releases the left button there, as a click's MouseClick and MouseUp.</summary>
+        public void Release(int x, int y)
+        {
+            Raise("OnMouseClick", mouse(x, y, MouseButtons.Left, 1));
+            Raise("OnMouseUp", mouse(x, y, MouseButtons.Left, 1));
+            this.Frames();
+        }
+
+        /// <summary>Moves there, rests, and clicks the left button.</summary>
+        public void Click(int x, int y)
+        {
+            this.Move(x, y);
+            this.Press(x, y);
+            this.Release(x, y);
+        }
+
+        /// <summary>Clicks twice, the second press raising MouseDoubleClick.</summary>
+        public void DoubleClick(int x, int y)
+        {
+            this.Click(x, y);
+            Raise("OnMouseDown", mouse(x, y, MouseButtons.Left, 2));
+            Raise("OnMouseDoubleClick", mouse(x, y, MouseButtons.Left, 2));
+            Raise("OnMouseUp", mouse(x, y, MouseButtons.Left, 2));
+            this.Frames();
+        }
+
+        /// <summary>Turns the wheel there.</summary>
+        public void Wheel(int x, int y, int delta)
+        {
+            Raise("OnMouseWheel", mouse(x, y, MouseButtons.None, 0, delta));
+            this.Frames();
+        }
+
+        /// <summary>Types a key as the Form reports it: PreviewKeyDown and KeyDown, a frame, then KeyUp.</summary>
+        public void Type(Keys key, bool shift = false)
+        {
+            Keys data = key | (shift ? Keys.Shift : Keys.None);
+            Raise("OnPreviewKeyDown", new PreviewKeyDownEventArgs(data));
+            Raise("OnKeyDown", new KeyEventArgs(data));
+            this.Frames();
+            Raise("OnKeyUp", new KeyEventArgs(data));
+            this.Frames();
         }
     }
 }

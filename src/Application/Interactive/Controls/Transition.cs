@@ -14,7 +14,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
         #region Private Fields
 
         /// <summary>
-        /// Set by TransitionOn or TransitionOff and flipped together in Update when every component
+        /// Set by TransitionOn or TransitionOff and cleared together in Update when every component
         /// finishes, so at most one of the pair is true.
         /// </summary>
         protected bool onStarted;
