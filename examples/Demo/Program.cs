@@ -56,6 +56,7 @@ namespace FlexNA.Demo
 
             TextBox textBox = new TextBox(screen);
             textBox.Position = new Vector2(10, 50);
+            textBox.Text = "";
             textBox.TextChanged += (s, e) => Console.WriteLine("TextBox text: " + textBox.Text);
             main.Controls.Add(textBox);
 

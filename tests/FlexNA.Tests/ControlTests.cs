@@ -192,7 +192,8 @@ namespace FlexNA.Tests
                 a.Type(Keys.Z);
                 Assert.Equal("azbc", box.Text);
 
-                // A click between characters places the caret there.
+                // A click between characters places the caret there and drops the old selection.
+                a.Type(Keys.End);
                 Vector2 absolute = box.GetAbsolutePosition();
                 int x = (int)absolute.X + 2 + 2 + (int)Fonts.TahomaRegular8pt.MeasureString("az").X;
                 a.Click(x, (int)absolute.Y + 8);

@@ -199,7 +199,9 @@ namespace FlexNA.Tests
                 TestApp.Raise("OnDoubleClick", System.EventArgs.Empty);
                 TestApp.Raise("OnGotFocus", System.EventArgs.Empty);
                 TestApp.Raise("OnLostFocus", System.EventArgs.Empty);
-                app.Click(400, 400);
+                app.Move(400, 400);
+                app.Press(400, 400);
+                app.Release(400, 400);
                 app.Wheel(400, 400, -120);
                 app.Type(WinKeys.C);
                 Assert.Equal(new[] { "click", "doubleclick", "gotfocus", "lostfocus", "down", "mouseclick", "up", "wheel", "press c", "keydown", "keyup" }, log.ToArray());

@@ -73,11 +73,11 @@ namespace FlexNA.Tests
             this.Frames();
         }
 
-        /// <summary>Moves there, rests, and clicks the left button.</summary>
+        /// <summary>Moves there, rests, and clicks the left button quickly, with no frame while it is held.</summary>
         public void Click(int x, int y)
         {
             this.Move(x, y);
-            this.Press(x, y);
+            Raise("OnMouseDown", mouse(x, y, MouseButtons.Left, 1));
             this.Release(x, y);
         }
 

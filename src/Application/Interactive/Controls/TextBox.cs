@@ -247,7 +247,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             Point adjMouse = getAdjMouse(new Point(e.X, e.Y));
             Point displacedIndex = getDispacedIndex(adjMouse);
             textInsertionPoint = new Point(displacedIndex.X, 0);
-            selectionPointStart = textInsertionPoint;
+            selectionPointStart = selectionPointEnd = textInsertionPoint;
             updateDrawDependencies();
         }
 
