@@ -30,6 +30,8 @@ namespace FlexNA.Demo
     {
         protected override void Initialize()
         {
+            // A 1280x720 back buffer leaves room around the centred window manager dialog.
+            this.SetDisplayMode(DisplayModePresets.Windowed_1280x720);
             Screen screen = new Screen(this);
             this.Components.Add(screen);
             base.Initialize();
@@ -38,7 +40,7 @@ namespace FlexNA.Demo
             FlexWindowManagerDialog manager = new FlexWindowManagerDialog(screen);
             manager.Show();
 
-            FlexWindow main = new FlexWindow(screen, 400, 260, "FlexNA Demo");
+            FlexWindow main = new FlexWindow(screen, 360, 260, "FlexNA Demo");
             main.MaximizeEnabled = true;
             main.Position = new Vector2(20, 20);
             main.Closed += (s, e) => Console.WriteLine("Window closed: " + main.TitleText);
@@ -87,7 +89,7 @@ namespace FlexNA.Demo
             Stage stage = new Stage(screen);
             stage.Width = 300;
             stage.Height = 100;
-            stage.Position = new Vector2(440, 200);
+            stage.Position = new Vector2(700, 40);
             Texture2D ball = TextureCreationMethods.FromEllipse(FlexApp.CurrentGraphicsDevice, true, new Rectangle(0, 0, 16, 16), Color.Red, null);
             Actor left = new Actor(screen, ball);
             left.World.Position = new Vector2(20, 50);
