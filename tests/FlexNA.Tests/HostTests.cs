@@ -40,6 +40,30 @@ namespace FlexNA.Tests
         }
 
         [Fact]
+        public void RunShowsTheFormAndExitEndsIt()
+        {
+            int updates = 0;
+            bool shown = false;
+            TestApp app = null;
+            using (app = new TestApp(a =>
+            {
+                FlexWindow window = new FlexWindow(a.Screen, 200, 100, "Window");
+                window.Updated += (s, e) =>
+                {
+                    shown = FlexApp.WindowsForm.Visible;
+                    if (++updates == 5) app.Exit();
+                };
+                window.Show();
+            }))
+            {
+                app.Run();
+                Assert.Equal(5, updates);
+                Assert.True(shown);
+                Assert.False(FlexApp.WindowsForm.Visible);
+            }
+        }
+
+        [Fact]
         public void DisplayModesSetTheBackBufferBorderAndEvents()
         {
             using (TestApp app = new TestApp())
