@@ -86,7 +86,6 @@ namespace Microsoft.Xna.Framework
 
         public override bool Equals(object obj) { return obj is Vector2 && this == (Vector2)obj; }
         public override int GetHashCode() { return this.X.GetHashCode() ^ (this.Y.GetHashCode() * 397); }
-        public override string ToString() { return "{X:" + this.X + " Y:" + this.Y + "}"; }
     }
 
     /// <summary>A three-component vector.</summary>
@@ -139,7 +138,6 @@ namespace Microsoft.Xna.Framework
         public static bool operator !=(Point a, Point b) { return !(a == b); }
         public override bool Equals(object obj) { return obj is Point && this == (Point)obj; }
         public override int GetHashCode() { return this.X ^ (this.Y * 397); }
-        public override string ToString() { return "{X:" + this.X + " Y:" + this.Y + "}"; }
     }
 
     /// <summary>An integer rectangle: Right = X + Width, Bottom = Y + Height.</summary>
@@ -175,7 +173,6 @@ namespace Microsoft.Xna.Framework
         public static bool operator !=(Rectangle a, Rectangle b) { return !(a == b); }
         public override bool Equals(object obj) { return obj is Rectangle && this == (Rectangle)obj; }
         public override int GetHashCode() { return this.X ^ (this.Y * 397) ^ (this.Width * 7919) ^ (this.Height * 104729); }
-        public override string ToString() { return "{X:" + this.X + " Y:" + this.Y + " Width:" + this.Width + " Height:" + this.Height + "}"; }
     }
 
     /// <summary>A 4x4 matrix for row vectors.</summary>
@@ -390,6 +387,5 @@ namespace Microsoft.Xna.Framework
         public static Color White { get { return new Color(255, 255, 255); } }
         public static Color WhiteSmoke { get { return new Color(245, 245, 245); } }
 
-        public override string ToString() { return "{R:" + this.r + " G:" + this.g + " B:" + this.b + " A:" + this.a + "}"; }
     }
 }

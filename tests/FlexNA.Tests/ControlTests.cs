@@ -40,15 +40,9 @@ namespace FlexNA.Tests
             return control;
         }
 
-        private static Point centre(Control control)
-        {
-            Rectangle r = control.GetMouseEnterRegion();
-            return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
-        }
-
         private static void click(TestApp app, Control control)
         {
-            Point p = centre(control);
+            Point p = TestApp.Centre(control);
             app.Click(p.X, p.Y);
         }
 
@@ -78,7 +72,7 @@ namespace FlexNA.Tests
                 Assert.Equal(3, toggles);
 
                 // Resting over the button runs the highlight tint; holding it down runs the press tint.
-                Point p = centre(button);
+                Point p = TestApp.Centre(button);
                 a.Move(p.X + 1, p.Y, 30);
                 Assert.Equal(new Color(200, 200, 230), button.Tint.Color);
                 a.Press(p.X + 1, p.Y);
@@ -209,7 +203,7 @@ namespace FlexNA.Tests
                 Assert.Equal("q", box.Text);
 
                 box.Text = "first second";
-                a.DoubleClick(centre(box).X, centre(box).Y);
+                a.DoubleClick(TestApp.Centre(box).X, TestApp.Centre(box).Y);
                 a.Type(Keys.W);
                 Assert.Equal("w", box.Text);
 
@@ -269,14 +263,14 @@ namespace FlexNA.Tests
                 bar.ValueChanged += (s, e) => changes++;
                 Assert.Equal(0f, bar.Value);
 
-                Point down = centre(bar.IncrementButton);
+                Point down = TestApp.Centre(bar.IncrementButton);
                 a.Move(down.X, down.Y);
                 a.Press(down.X, down.Y);
                 a.Frames(3);
                 a.Release(down.X, down.Y);
                 Assert.Equal(4 * bar.SmallChange, bar.Value, 3);
 
-                Point up = centre(bar.DecrementButton);
+                Point up = TestApp.Centre(bar.DecrementButton);
                 a.Move(up.X, up.Y);
                 a.Press(up.X, up.Y);
                 a.Frames(10);

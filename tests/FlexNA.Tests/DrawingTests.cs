@@ -14,7 +14,7 @@ using Xunit;
 
 namespace FlexNA.Tests
 {
-    /// <summary>Jobs 20, 21, 26 and 27: transitions, the renderer, diagnostics and sprites.</summary>
+    /// <summary>Jobs 20, 21, 26, 27 and 36's scissor clamp: transitions, the renderer, diagnostics and sprites.</summary>
     public class DrawingTests
     {
         private static EffectParameterCollection saturate { get { return Effects.Saturate.Parameters; } }
@@ -135,6 +135,30 @@ namespace FlexNA.Tests
                 renderer.End();
                 Assert.Equal(1f, saturate["level"].GetValueSingle());
                 Assert.NotEqual(Color.Blue.ToVector4(), saturate["tint"].GetValueVector4());
+            }
+        }
+
+        [Fact]
+        public void ScissorRectangleIsClampedToTheViewportAndRestored()
+        {
+            using (TestApp app = new TestApp())
+            {
+                app.Frames();
+                GraphicsDevice device = FlexApp.CurrentGraphicsDevice;
+                device.ScissorRectangle = new Rectangle(1, 2, 3, 4);
+                FlexMethods.SetValidScissorRectangle(device, new Rectangle(-10, 20, 50, 1000));
+                Assert.Equal(new Rectangle(0, 20, 40, 460), device.ScissorRectangle);
+                FlexMethods.SetValidScissorRectangle(device, new Rectangle(780, 470, -50, 30));
+                Assert.Equal(new Rectangle(780, 470, 20, 10), device.ScissorRectangle);
+                // A start past the viewport keeps the current rectangle, which a restore brings back.
+                FlexMethods.SetValidScissorRectangle(device, new Rectangle(900, 0, 10, 10));
+                Assert.Equal(new Rectangle(780, 470, 20, 10), device.ScissorRectangle);
+                device.ScissorRectangle = Rectangle.Empty;
+                FlexMethods.RestorePreviousScissorRectangle(device);
+                Assert.Equal(new Rectangle(780, 470, 20, 10), device.ScissorRectangle);
+                device.ScissorRectangle = Rectangle.Empty;
+                FlexMethods.RestorePreviousScissorRectangle(device);
+                Assert.Equal(Rectangle.Empty, device.ScissorRectangle);
             }
         }
 

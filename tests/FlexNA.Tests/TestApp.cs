@@ -51,6 +51,13 @@ namespace FlexNA.Tests
             return new MouseEventArgs(button, clicks, x, y, delta);
         }
 
+        /// <summary>The centre of a control's mouse region, in the Form's client coordinates.</summary>
+        public static Microsoft.Xna.Framework.Point Centre(FlexNA.Framework.Application.Interactive.Controls.Control control)
+        {
+            Microsoft.Xna.Framework.Rectangle r = control.GetMouseEnterRegion();
+            return new Microsoft.Xna.Framework.Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+        }
+
         /// <summary>Moves the mouse there and lets it rest for some frames, so the controls under it are entered.</summary>
         public void Move(int x, int y, int frames = 4)
         {

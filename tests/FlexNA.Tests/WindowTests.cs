@@ -26,12 +26,6 @@ namespace FlexNA.Tests
             return b;
         }
 
-        private static Point centre(Control control)
-        {
-            Rectangle r = control.GetMouseEnterRegion();
-            return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
-        }
-
         [Fact]
         public void ShowHideCloseAndUnload()
         {
@@ -140,18 +134,18 @@ namespace FlexNA.Tests
                 Assert.Equal(new Vector2(100, 100), w.Position);
 
                 // The title bar holds the close, maximize and restore buttons, in that order.
-                Point maximize = centre(w.FrameControls[1]);
+                Point maximize = TestApp.Centre(w.FrameControls[1]);
                 app.Click(maximize.X, maximize.Y);
                 app.Frames();
                 Assert.Equal(FlexWindowStates.Maximized, w.WindowState);
                 Assert.False(w.FrameControls[1].Visible);
 
-                Point restore = centre(w.FrameControls[2]);
+                Point restore = TestApp.Centre(w.FrameControls[2]);
                 app.Click(restore.X, restore.Y);
                 app.Frames();
                 Assert.Equal(FlexWindowStates.Normal, w.WindowState);
 
-                Point close = centre(w.FrameControls[0]);
+                Point close = TestApp.Centre(w.FrameControls[0]);
                 app.Click(close.X, close.Y);
                 Assert.Equal(1, closed);
                 Assert.False(w.Visible);
@@ -176,7 +170,7 @@ namespace FlexNA.Tests
                 Assert.True(front.ZOrder < back.ZOrder);
 
                 // The back window's button lies under the front window, so the front one takes the click.
-                Point under = centre(backButton);
+                Point under = TestApp.Centre(backButton);
                 app.Click(under.X, under.Y);
                 Assert.Equal(0, backClicks);
 
@@ -244,10 +238,10 @@ namespace FlexNA.Tests
                 other.Show();
                 Assert.False(other.Visible);
 
-                Point mainPoint = centre(mainButton);
+                Point mainPoint = TestApp.Centre(mainButton);
                 app.Click(mainPoint.X, mainPoint.Y);
                 Assert.Equal(0, mainClicks);
-                Point modalPoint = centre(modalButton);
+                Point modalPoint = TestApp.Centre(modalButton);
                 app.Click(modalPoint.X, modalPoint.Y);
                 Assert.Equal(1, modalClicks);
 
@@ -277,24 +271,24 @@ namespace FlexNA.Tests
                 Assert.Equal("Select an item from the list for details", info.Text);
                 Assert.False(buttons[0].Visible);
 
-                Point row = centre(list.Items[0]);
+                Point row = TestApp.Centre(list.Items[0]);
                 app.Click(row.X, row.Y);
                 app.Frames();
                 Assert.Same(w, ((ControlItem<FlexWindow>)list.SelectedItem).Associate);
                 Assert.StartsWith("Dimensions: 200 x 100", info.Text);
                 Assert.Equal("Hide", buttons[0].CaptionLabel.Text);
 
-                Point hide = centre(buttons[0]);
+                Point hide = TestApp.Centre(buttons[0]);
                 app.Click(hide.X, hide.Y);
                 Assert.False(w.Visible);
                 app.Frames();
                 Assert.Equal("Show", buttons[0].CaptionLabel.Text);
 
-                Point disable = centre(buttons[1]);
+                Point disable = TestApp.Centre(buttons[1]);
                 app.Click(disable.X, disable.Y);
                 Assert.False(w.Enabled);
 
-                Point unload = centre(buttons[2]);
+                Point unload = TestApp.Centre(buttons[2]);
                 app.Click(unload.X, unload.Y);
                 Assert.False(w.IsLoaded);
                 Assert.Single(list.Items);
