@@ -290,10 +290,6 @@ namespace Microsoft.Xna.Framework
 
         protected virtual void Dispose(bool disposing)
         {
-            foreach (GameComponent component in this.Components)
-            {
-                component.Dispose();
-            }
             this.form.Dispose();
         }
     }
