@@ -125,19 +125,20 @@ namespace FlexNA.Tests
                 int down = 0, up = 0;
                 control.KeyDown += (s, e) => { if (e.Key == XnaKeys.B) down++; };
                 control.KeyUp += (s, e) => { if (e.Key == XnaKeys.B) up++; };
+                System.Action holdB = () =>
+                {
+                    TestApp.Raise("OnKeyDown", new KeyEventArgs(WinKeys.B));
+                    app.Frames(2);
+                    TestApp.Raise("OnKeyUp", new KeyEventArgs(WinKeys.B));
+                    app.Frames(2);
+                };
                 app.Click(150, 170);
-                TestApp.Raise("OnKeyDown", new KeyEventArgs(WinKeys.B));
-                app.Frames(2);
-                TestApp.Raise("OnKeyUp", new KeyEventArgs(WinKeys.B));
-                app.Frames();
+                holdB();
                 Assert.Equal(0, down + up);
 
                 window.CanReceivePollingKeyboardInput = true;
                 control.CanReceivePollingKeyboardInput = true;
-                TestApp.Raise("OnKeyDown", new KeyEventArgs(WinKeys.B));
-                app.Frames(2);
-                TestApp.Raise("OnKeyUp", new KeyEventArgs(WinKeys.B));
-                app.Frames(2);
+                holdB();
                 Assert.Equal(2, down);
                 Assert.Equal(1, up);
             }
