@@ -112,6 +112,12 @@ namespace FlexNA.Tests
                 Assert.Contains(presses, p => p.Key == WinKeys.Back);
                 Assert.Contains(presses, p => p.Key == WinKeys.Left);
                 Assert.Contains(presses, p => p.Key == WinKeys.Delete);
+
+                // A hidden window's focused control takes no more keys.
+                window.Hide();
+                presses.Clear();
+                app.Type(WinKeys.A);
+                Assert.Empty(presses);
             }
         }
 
@@ -221,6 +227,7 @@ namespace FlexNA.Tests
                 log.Clear();
                 int frozenUpdates = updates, frozenPaints = paints;
                 app.Click(400, 400);
+                app.Type(WinKeys.C);
                 Assert.Empty(log);
                 Assert.Equal(frozenUpdates, updates);
                 Assert.Equal(frozenPaints, paints);

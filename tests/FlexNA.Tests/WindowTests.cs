@@ -39,6 +39,12 @@ namespace FlexNA.Tests
                 w.Closed += (s, e) => closed++;
                 Assert.False(w.Visible);
 
+                // Hiding a loaded window that was never shown neither shows nor enables it.
+                w.Load();
+                w.Hide();
+                Assert.Equal(0, shown);
+                Assert.False(w.Enabled);
+
                 w.Show();
                 app.Frames();
                 Assert.True(w.IsLoaded && w.Visible && w.Enabled);
@@ -62,6 +68,12 @@ namespace FlexNA.Tests
                 Assert.DoesNotContain(w, app.Screen.ManagedFlexWindows);
                 Assert.Contains(w, app.Screen.RegisteredFlexWindows);
                 w.Unload();
+
+                // Unloading in the frame of the Show, before the Screen took the window in.
+                w.Show();
+                w.Unload();
+                app.Frames();
+                Assert.False(w.IsLoaded);
             }
         }
 
@@ -116,8 +128,14 @@ namespace FlexNA.Tests
                 w.MaximizeEnabled = true;
                 int closed = 0;
                 w.Closed += (s, e) => closed++;
+                // Each load keeps one set of title bar buttons and handlers.
                 w.Show();
                 app.Frames();
+                w.Unload();
+                app.Frames();
+                w.Show();
+                app.Frames();
+                Assert.Equal(3, w.FrameControls.Count);
 
                 w.Maximize();
                 app.Frames();
@@ -158,16 +176,20 @@ namespace FlexNA.Tests
             using (TestApp app = new TestApp())
             {
                 app.Frames();
+                FlexWindow gone = window(app, 500, 300, "Gone");
                 FlexWindow back = window(app, 100, 100, "Back");
                 FlexWindow front = window(app, 150, 150, "Front");
                 Button backButton = button(app, back, 60, 40);
                 int backClicks = 0, backFocus = 0;
                 backButton.Click += (s, e) => backClicks++;
                 back.GotFocus += (s, e) => backFocus++;
+                gone.Show();
                 back.Show();
                 front.Show();
                 app.Frames();
                 Assert.True(front.ZOrder < back.ZOrder);
+                // Stacking still works after a window behind them is unloaded.
+                gone.Unload();
 
                 // The back window's button lies under the front window, so the front one takes the click.
                 Point under = TestApp.Centre(backButton);
@@ -201,17 +223,30 @@ namespace FlexNA.Tests
                 app.Frames();
                 FlexWindow first = window(app, 100, 100, "First");
                 FlexWindow second = window(app, 400, 100, "Second");
+                FlexWindow third = window(app, 300, 300, "Third");
+                FlexWindow topMost = window(app, 500, 300, "TopMost");
+                topMost.TopMost = true;
                 first.Show();
                 second.Show();
+                third.Show();
+                topMost.Show();
                 app.Frames();
-                int firstFocus = 0, secondFocus = 0;
+                int firstFocus = 0, secondFocus = 0, topMostFocus = 0;
                 first.GotFocus += (s, e) => firstFocus++;
                 second.GotFocus += (s, e) => secondFocus++;
+                topMost.GotFocus += (s, e) => topMostFocus++;
+
+                // A closed window is passed over when the next one is chosen.
+                topMost.Close();
+                third.Close();
+                app.Frames();
+                Assert.Equal(1, secondFocus);
+                Assert.Equal(0, topMostFocus);
 
                 second.Close();
                 app.Frames();
                 Assert.Equal(1, firstFocus);
-                Assert.Equal(0, secondFocus);
+                Assert.Equal(1, secondFocus);
                 Assert.True(first.ZOrder < second.ZOrder);
             }
         }

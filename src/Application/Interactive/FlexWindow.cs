@@ -208,11 +208,11 @@ namespace FlexNA.Framework.Application.Interactive
                 return base.Visible;
             }
             // The first time the window is made visible after loading, the call goes through
-            // Show(). That sets ShownOnce, enables the window and raises Shown. Before Load, only
-            // Focused changes and Visible stays as it was.
+            // Show(). That sets ShownOnce, enables the window and raises Shown. Hiding never does.
+            // Before Load, only Focused changes and Visible stays as it was.
             set
             {
-                if (!ShownOnce && IsLoaded)
+                if (value && !ShownOnce && IsLoaded)
                 {
                     // Show() sets ShownOnce before it sets Visible again, so this branch is not
                     // re-entered.
@@ -360,6 +360,10 @@ namespace FlexNA.Framework.Application.Interactive
             CloseButton = new Button(screen, "Untitled");
             MaximizeButton = new Button(screen, "Untitled");
             RestoreButton = new Button(screen, "Untitled");
+            // The title bar handlers are attached once here, so reloading does not add them again.
+            CloseButton.Click += new EventHandler(CloseButton_Click);
+            MaximizeButton.Click += new EventHandler(MaximizeButton_Click);
+            RestoreButton.Click += new EventHandler(RestoreButton_Click);
 
             CanReceiveFocus = true;
             Click += new EventHandler(FlexWindow_Click);
@@ -425,7 +429,6 @@ namespace FlexNA.Framework.Application.Interactive
             CloseButton.HighlightEffect.Enabled = true;
             CloseButton.PressEffect.TintTransition = new ColorTransition(Color.White, new Color(180, 180, 180), new FlexColor(0.2F, 0.2F, 0.2F, 0.0F));
             CloseButton.PressEffect.Enabled = true;
-            CloseButton.Click += new EventHandler(CloseButton_Click);
             CloseButton.Visible = true;
             CloseButton.CanPaintOutsideClientArea = true;
             CloseButton.CaptionLabel.Visible = false;
@@ -446,7 +449,6 @@ namespace FlexNA.Framework.Application.Interactive
             MaximizeButton.HighlightEffect.Enabled = true;
             MaximizeButton.PressEffect.TintTransition = new ColorTransition(Color.White, new Color(180, 180, 180), new FlexColor(0.2F, 0.2F, 0.2F, 0.0F));
             MaximizeButton.PressEffect.Enabled = true;
-            MaximizeButton.Click += new EventHandler(MaximizeButton_Click);
             // The initial button visibility follows the current state, so a window loaded while
             // maximized shows Restore rather than Maximize.
             if (flexWindowState == FlexWindowStates.Normal)
@@ -469,7 +471,6 @@ namespace FlexNA.Framework.Application.Interactive
             RestoreButton.HighlightEffect.Enabled = true;
             RestoreButton.PressEffect.TintTransition = new ColorTransition(Color.White, new Color(180, 180, 180), new FlexColor(0.2F, 0.2F, 0.2F, 0.0F));
             RestoreButton.PressEffect.Enabled = true;
-            RestoreButton.Click += new EventHandler(RestoreButton_Click);
             if (flexWindowState == FlexWindowStates.Maximized)
                 RestoreButton.Visible = true;
             else

@@ -192,8 +192,12 @@ namespace FlexNA.Framework.Application.Interactive
 			}
 
 			// The window must still be in the internal update and draw lists as well as the
-			// managed collection. A window whose removal is still queued, or whose add has not
-			// been applied, fails these checks.
+			// managed collection. A window whose removal is still queued fails these checks; one
+			// whose add has not been applied yet skips them.
+			if (this.fws_to_be_added.Contains(e.Item))
+			{
+				return;
+			}
 			itemExists = false;
 			foreach (FlexWindow fw in this.fw_update_list)
 			{
@@ -225,13 +229,23 @@ namespace FlexNA.Framework.Application.Interactive
 		{
 			// Z-orders step down from 1 by zOrderIncrement per window, so the newest or most
 			// recently focused window sits nearest at 1 - 0.01 * Count. With three windows the
-			// closest slot is 0.97. This value is recomputed from the count after each add or
-			// remove and is not tracked across removals.
+			// closest slot is 0.97. The windows in front of the removed one move back a slot, so
+			// the closest slot recomputed from the count is still the front one.
+			foreach (FlexWindow fw in this.ManagedFlexWindows)
+			{
+				if (fw.ZOrder < e.Item.ZOrder)
+				{
+					fw.ZOrder += this.zOrderIncrement;
+				}
+			}
 			this.currentClosestZOrder = 1f - (this.zOrderIncrement * this.ManagedFlexWindows.Count);
 			// Removals are queued instead of applied at once, so the update and draw lists are
 			// never changed while a loop is iterating them. The queue is drained in
-			// refreshUpdateList.
-			this.fws_to_be_removed.Add(e.Item);
+			// refreshUpdateList. A window whose add is still queued is taken off that queue.
+			if (!this.fws_to_be_added.Remove(e.Item))
+			{
+				this.fws_to_be_removed.Add(e.Item);
+			}
 
 			this.updateListNeedsResorting = true;
 			this.drawListNeedsResorting = true;
@@ -272,12 +286,12 @@ namespace FlexNA.Framework.Application.Interactive
 			Single closest = 1f;
 			FlexWindow closestFw = null;
 
-			// The window with the lowest ZOrder, other than the one just closed, is the closest one
-			// and gets focus after a close. If no other window has a ZOrder below 1, closestFw
-			// stays null and nothing is focused.
+			// The visible window with the lowest ZOrder, other than the one just closed, is the
+			// closest one and gets focus after a close. If no other visible window has a ZOrder
+			// below 1, closestFw stays null and nothing is focused.
 			foreach (FlexWindow fw in this.ManagedFlexWindows)
 			{
-				if (fw != closedWindow && fw.ZOrder < closest)
+				if (fw != closedWindow && fw.Visible && fw.ZOrder < closest)
 				{
 					closest = fw.ZOrder;
 					closestFw = fw;
@@ -307,9 +321,8 @@ namespace FlexNA.Framework.Application.Interactive
 		private void refreshZOrders(FlexWindow closestFlexWindow)
 		{
 			// If the window already holds the closest slot, only the other windows lose focus.
-			// Otherwise it takes the closest slot and every other window moves back by one
-			// increment. A window already at or beyond 1 - increment stays where it is, so no
-			// Z-order climbs past that limit.
+			// Otherwise it takes the closest slot and every window in front of its old slot moves
+			// back by one increment, so no two windows share a slot.
 			if (closestFlexWindow.ZOrder == this.currentClosestZOrder)
 			{
 				foreach (FlexWindow fw in this.ManagedFlexWindows)
@@ -322,12 +335,13 @@ namespace FlexNA.Framework.Application.Interactive
 			}
 			else
 			{
+				Single previousZOrder = closestFlexWindow.ZOrder;
 				closestFlexWindow.ZOrder = this.currentClosestZOrder;
 				foreach (FlexWindow fw in this.ManagedFlexWindows)
 				{
 					if (fw != closestFlexWindow)
 					{
-						if (fw.ZOrder < (1f - zOrderIncrement))
+						if (fw.ZOrder < previousZOrder)
 						{
 							fw.ZOrder += zOrderIncrement;
 						}
@@ -544,8 +558,10 @@ namespace FlexNA.Framework.Application.Interactive
 
 		void WindowsForm_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
 		{
-			// Unlike the mouse forwarders, this one does not check Enabled. Key messages still
-			// reach the windows while the screen is disabled.
+			if (this.Enabled == false)
+			{
+				return;
+			}
 			if (this.IgnoreNextInput)
 			{
 				this.IgnoreNextInput = false;
@@ -561,7 +577,7 @@ namespace FlexNA.Framework.Application.Interactive
 
 			foreach (FlexWindow fw in this.fw_update_list)
 			{
-				if (fw.Enabled)
+				if (fw.Enabled && fw.Visible)
 				{
 					fw.ProcessMessage(msg);
 				}

@@ -490,7 +490,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 
 		void FrameControls_BeforeItemAdded(object sender, NotifierList<Control>.NotifierListEventArgs e)
 		{
-			this.cancelIfExists(e);
+			this.cancelIfExists(sender, e);
 		}
 
 		void FrameControls_ItemAdded(object sender, NotifierList<Control>.NotifierListEventArgs e)
@@ -500,7 +500,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 
 		void Controls_BeforeItemAdded(object sender, NotifierList<Control>.NotifierListEventArgs e)
 		{
-			this.cancelIfExists(e);
+			this.cancelIfExists(sender, e);
 		}
 
 		void Controls_ItemAdded(object sender, NotifierList<Control>.NotifierListEventArgs e)
@@ -525,15 +525,16 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 		}
 
 		/// <summary>
-		/// Cancels the add on Controls when the item is already in Controls.
+		/// Cancels the add on the list that raised the event when the item is already in it.
 		/// </summary>
-		void cancelIfExists(NotifierList<Control>.NotifierListEventArgs e)
+		void cancelIfExists(object sender, NotifierList<Control>.NotifierListEventArgs e)
 		{
-			foreach (Control item in this.Controls)
+			NotifierList<Control> list = (NotifierList<Control>)sender;
+			foreach (Control item in list)
 			{
 				if (item == e.Item)
 				{
-					this.Controls.CancelAdd = true;
+					list.CancelAdd = true;
 				}
 			}
 		}
