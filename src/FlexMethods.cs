@@ -147,12 +147,11 @@ namespace FlexNA.Framework
         
         public static Boolean IsPointWithin(Rectangle rect, Point point)
         {
-            // Right and Bottom are inclusive here, unlike Rectangle.Contains, so a point one past
-            // the edge counts as inside.
+            // Right and Bottom are exclusive, as in Rectangle.Contains.
             if (
-                (point.X >= rect.Left && point.X <= rect.Right)
+                (point.X >= rect.Left && point.X < rect.Right)
                 &&
-                (point.Y >= rect.Top && point.Y <= rect.Bottom)
+                (point.Y >= rect.Top && point.Y < rect.Bottom)
                 )
             {
                 return true;
@@ -180,10 +179,9 @@ namespace FlexNA.Framework
                 
                 var e = new Application.Interactive.Controls.KeyPressEventArgs(keyChar);
                 eventObject.OnKeyPress(e);
+                return;
             }
 
-            // Letters and Space also reach this switch and match the default case, so they are
-            // sent a second time as a raw key.
             switch (message.Key)
             {
                 // Shifted digits follow the US keyboard layout; other layouts are not taken into

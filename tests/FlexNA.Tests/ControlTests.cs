@@ -53,6 +53,8 @@ namespace FlexNA.Tests
             using (TestApp a = app(out window))
             {
                 Button button = add(window, new Button(a.Screen, "OK"), 10, 10);
+                // The caption fills the button, so it is centred from the start.
+                Assert.Equal(new Point(50, 25), new Point(button.CaptionLabel.Width, button.CaptionLabel.Height));
                 int clicks = 0, toggles = 0;
                 button.Click += (s, e) => clicks++;
                 button.Toggled += (s, e) => toggles++;
@@ -68,8 +70,12 @@ namespace FlexNA.Tests
                 Assert.False(button.IsToggled);
                 Assert.Equal(new Color(200, 200, 200), button.BackColor.Color);
                 button.Toggle(true);
+                button.Toggle(true);
+                button.Toggle(false);
+                Assert.Equal(new Color(200, 200, 200), button.BackColor.Color);
+                button.Toggle(true);
                 Assert.True(button.IsToggled);
-                Assert.Equal(3, toggles);
+                Assert.Equal(6, toggles);
 
                 // Resting over the button runs the highlight tint; holding it down runs the press tint.
                 Point p = TestApp.Centre(button);
@@ -81,6 +87,16 @@ namespace FlexNA.Tests
                 a.Release(p.X + 1, p.Y);
                 a.Move(300, 250, 30);
                 Assert.Equal(Color.White, button.Tint.Color);
+
+                // A button whose effects another control captures leaves once.
+                Button captured = add(window, new Button(a.Screen, "Captured"), 10, 100);
+                captured.EffectCapturer = new Control(a.Screen);
+                int leaves = 0;
+                captured.MouseLeave += (s, e) => leaves++;
+                Point c = TestApp.Centre(captured);
+                a.Move(c.X, c.Y);
+                a.Move(300, 250);
+                Assert.Equal(1, leaves);
             }
         }
 
@@ -129,6 +145,18 @@ namespace FlexNA.Tests
             using (TestApp a = app(out window))
             {
                 CheckBox box = add(window, new CheckBox(a.Screen, "Remember me"), 10, 10);
+                Assert.False(box.CheckButton.CaptionLabel.Visible);
+
+                // Resting on the box, which passes input to the CheckBox: one enter, a hover, one leave.
+                string log = "";
+                box.CheckButton.MouseEnter += (s, e) => log += "enter ";
+                box.CheckButton.MouseHover += (s, e) => log += "hover ";
+                box.CheckButton.MouseLeave += (s, e) => log += "leave ";
+                Point mark = TestApp.Centre(box.CheckButton);
+                a.Move(mark.X, mark.Y, 40);
+                a.Move(300, 250);
+                Assert.Equal("enter hover leave ", log);
+
                 click(a, box.CaptionLabel);
                 Assert.True(box.IsChecked);
                 Assert.True(box.CheckButton.CaptionLabel.Visible);
@@ -212,6 +240,10 @@ namespace FlexNA.Tests
                 for (int i = 0; i < 40; i++)
                     a.Type(Keys.M);
                 Assert.True(inner.FontOffset.X < 0);
+                // Moving left past the left edge scrolls the caret to that edge.
+                for (int i = 0; i < 20; i++)
+                    a.Type(Keys.Left);
+                Assert.Equal(0f, Fonts.TahomaRegular8pt.MeasureString(box.Text.Substring(0, 21)).X + inner.FontOffset.X);
                 a.Type(Keys.Home);
                 Assert.Equal(Vector2.Zero, inner.FontOffset);
             }
@@ -229,8 +261,8 @@ namespace FlexNA.Tests
                 ControlItem<int> second = new ControlItem<int>(a.Screen) { Associate = 42 };
                 list.Items.Add(first);
                 list.Items.Add(second);
-                int changes = 0;
-                list.SelectionChanged += (s, e) => changes++;
+                string changes = "";
+                list.SelectionChanged += (s, e) => changes += (list.SelectedItem == null ? "none" : list.SelectedItem.CaptionLabel.Text) + " ";
                 Assert.Equal(new Vector2(0, 20), second.Position);
                 Assert.False(list.VerticalScrollBar.Visible);
 
@@ -242,13 +274,21 @@ namespace FlexNA.Tests
                 Assert.Equal(42, ((ControlItem<int>)list.SelectedItem).Associate);
                 click(a, second);
                 Assert.Null(list.SelectedItem);
-                Assert.True(changes >= 3);
+                Assert.Equal("First Untitled Item none ", changes);
 
-                list.Items.Add(new ListBoxItem(a.Screen, "Third"));
+                // An inserted row is joined as an added one.
+                ListBoxItem third = new ListBoxItem(a.Screen, "Third");
+                list.Items.Insert(0, third);
+                Assert.Equal(20, third.Height);
+                Assert.NotNull(third.Parent);
+                third.Toggle(true);
+                first.Toggle(true);
+                Assert.False(third.IsToggled);
                 list.Items.Add(new ListBoxItem(a.Screen, "Fourth"));
                 Assert.True(list.VerticalScrollBar.Visible);
                 Assert.Equal(list.ClientWidth - list.VerticalScrollBar.Width, first.Width);
                 Assert.Throws<System.InvalidOperationException>(() => list.SelectedItem = new ListBoxItem(a.Screen));
+                new ListBox(a.Screen).SelectedItem = null;
             }
         }
 

@@ -107,8 +107,8 @@ namespace FlexNA.Tests
                 app.Type(WinKeys.Delete);
                 string chars = new string(presses.Where(p => p.KeyChar != '\0' && p.KeyChar != ' ').Select(p => p.KeyChar).ToArray());
                 Assert.Equal("aA!.\b", chars);
-                // A letter also arrives as its raw key; navigation keys carry their key.
-                Assert.Contains(presses, p => p.Key == WinKeys.A && p.KeyChar == '\0');
+                // One press per key; navigation keys carry their key.
+                Assert.Equal(7, presses.Count);
                 Assert.Contains(presses, p => p.Key == WinKeys.Back);
                 Assert.Contains(presses, p => p.Key == WinKeys.Left);
                 Assert.Contains(presses, p => p.Key == WinKeys.Delete);
@@ -173,6 +173,9 @@ namespace FlexNA.Tests
                 Assert.Equal(1, secondFocus);
                 app.Type(WinKeys.Tab, true);
                 Assert.Equal(2, firstFocus);
+                // Shift+Tab never moves forward.
+                app.Type(WinKeys.Tab, true);
+                Assert.Equal(1, secondFocus);
             }
         }
 

@@ -247,8 +247,8 @@ namespace FlexNA.Tests
             Assert.Equal(new Rectangle(6, 2, 4, 3), FlexMethods.GetNormalizedRectangle(new Rectangle(10, 5, -4, -3)));
 
             Rectangle rect = new Rectangle(0, 0, 10, 10);
-            Assert.True(FlexMethods.IsPointWithin(rect, new Point(10, 10)));
-            Assert.False(FlexMethods.IsPointWithin(rect, new Point(11, 5)));
+            Assert.True(FlexMethods.IsPointWithin(rect, new Point(9, 9)));
+            Assert.False(FlexMethods.IsPointWithin(rect, new Point(rect.Right, rect.Bottom)));
             Assert.False(FlexMethods.IsPointWithin(rect, new Point(5, -1)));
 
             Offset offset = Offset.One;

@@ -246,6 +246,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             {
                 MouseEntered = false;
                 DeHighlight();
+                base.OnMouseLeave(e);
             }
             else
             {
@@ -265,8 +266,6 @@ namespace FlexNA.Framework.Application.Interactive.Controls
                 }
                 MouseEntered = false;
             }
-
-            base.OnMouseLeave(e);
         }
 
         public void DeHighlight()
@@ -387,9 +386,8 @@ namespace FlexNA.Framework.Application.Interactive.Controls
         private Color savedForeColor;
 
         /// <summary>
-        /// Turning on saves the current colours before applying the toggled colours; turning off
-        /// restores the saved ones. Turning on twice overwrites the saved colours with the toggled
-        /// colours.
+        /// Turning on applies the toggled colours; turning off restores the colours Toggle saved
+        /// before the first turn-on.
         /// </summary>
         private void set_toggle(bool state)
         {
@@ -400,8 +398,6 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             }
             else if (state == true)
             {
-                savedBackColor = (Color)BackColor;
-                savedForeColor = (Color)captionLabel.ForeColor;
                 BackColor = ToggledBackColor;
                 captionLabel.ForeColor = ToggledForeColor;
             }
@@ -413,6 +409,12 @@ namespace FlexNA.Framework.Application.Interactive.Controls
         /// </summary>
         public void Toggle(bool? state = null)
         {
+            // The colours are saved only while off, so turning on twice keeps the untoggled ones.
+            if (!toggled)
+            {
+                savedBackColor = (Color)BackColor;
+                savedForeColor = (Color)captionLabel.ForeColor;
+            }
             if (state.HasValue)
             {
                 toggled = state.Value;

@@ -51,8 +51,8 @@ namespace FlexNA.Framework.Application.Interactive.Controls {
             this.checkButton = new Button(screen, "Untitled");
             // The mark is this "X" caption. It is shown only while the button is toggled.
             this.checkButton.CaptionLabel.Text = "X";
+            this.checkButton.CaptionLabel.Visible = false;
 
-            this.checkButton.ToggleMode = true;
             this.checkButton.Toggled += checkButton_Toggled;
             // These colours are read from BackColor once, during construction, so later BackColor
             // changes do not reach the button.

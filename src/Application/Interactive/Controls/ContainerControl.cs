@@ -31,12 +31,12 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             }
             set
             {
-                // A null value passes only if Items has at least one control. Any other value must
-                // already be one of the Items.
-                bool findItem = false;
+                // A null value always clears the selection. Any other value must already be one
+                // of the Items.
+                bool findItem = value == null;
                 foreach(Control item in this.Items)
                 {
-                    if(item == value || value == null)
+                    if(item == value)
                     {
                         findItem = true;                        
                     }

@@ -456,10 +456,12 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 			Controls = new NotifierList<Control>();
 			Controls.ItemAdded += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(Controls_ItemAdded);
 			Controls.BeforeItemAdded += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(Controls_BeforeItemAdded);
+			Controls.ItemInserted += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(Controls_ItemAdded);
 
 			FrameControls = new NotifierList<Control>();
 			FrameControls.ItemAdded += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(FrameControls_ItemAdded);
 			FrameControls.BeforeItemAdded += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(FrameControls_BeforeItemAdded);
+			FrameControls.ItemInserted += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(FrameControls_ItemAdded);
 
 			Sprites = new List<ScreenElement2D>();
 			FrameSprites = new List<ScreenElement2D>();
@@ -472,12 +474,11 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 		}
 
 		/// <summary>
-		/// Shift+Tab also satisfies the first test, so the forward control is focused first and the
-		/// back control after it.
+		/// Tab focuses the forward control, Shift+Tab the back control.
 		/// </summary>
 		void Control_KeyPress(object sender, KeyPressEventArgs e)
 		{
-			if (e.Key == WinKeys.Tab && this.TabForwardControl != null && this.TabForwardControl.CanReceiveFocus)
+			if (e.Key == WinKeys.Tab && !e.Shift && this.TabForwardControl != null && this.TabForwardControl.CanReceiveFocus)
 			{
 				this.TabForwardControl.Focus();
 			}
@@ -554,11 +555,18 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 			#region if frame is unfocused and was entered before, fire leave event, and check subcontrols even if main control isn't entered
 
 			// A control that was entered, but is no longer the screen's entered control, leaves
-			// only if the new entered control is not among its descendants up to four levels down
-			// and is not managed by it.
+			// only if the new entered control is not among its ancestors or its descendants up to
+			// four levels down and is not managed by it.
 			if (MyScreen.mouseEnterControl != this && this.mouseEntered)
 			{
 				bool foundOne = false;
+				for (Control ancestor = this.Parent; ancestor != null; ancestor = ancestor.Parent)
+				{
+					if (ancestor == MyScreen.mouseEnterControl)
+					{
+						foundOne = true;
+					}
+				}
 				foreach (Control control in this.Controls)
 				{
 					if (control == MyScreen.mouseEnterControl)

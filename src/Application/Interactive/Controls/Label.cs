@@ -142,12 +142,13 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             {
                 return autoSize;
             }
-            // Setting this always recomputes the size, even when it is set to false. SpriteText
+            // Setting this to true recomputes the size; false keeps the current size. SpriteText
             // must already exist when it is set.
             set
             {
                 autoSize = value;
-                setAutoSizeDimensions();
+                if (autoSize)
+                    setAutoSizeDimensions();
             }
         }
 

@@ -28,9 +28,10 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 		public ListBox(Screen screen)
 			: base(screen)
 		{
-			// Hooked on the list's Before event so each new row gets its size and toggle handler
+			// Hooked on the list's Before events so each new row gets its size and toggle handler
 			// before it is stored.
 			Items.BeforeItemAdded += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(Items_BeforeItemAdded);
+			Items.BeforeItemInserted += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(Items_BeforeItemAdded);
 			Items.ItemAdded += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(Items_ItemAdded);
 			Items.ItemInserted += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(Items_ItemInserted);
 
@@ -86,8 +87,9 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 			// selected.
 			if (((Button)sender).IsToggled)
 			{
-				// Toggling a sibling off may raise its own Toggled event and re-enter this
-				// handler, which then clears the selection before this call sets it.
+				// The selection is set first, so a sibling toggled off re-enters this handler
+				// without clearing it or raising SelectionChanged.
+				SelectedItem = (ListBoxItem)sender;
 				for (int i = 0; i < Items.Count; ++i)
 				{
 					if (Items[i] is Button)
@@ -101,10 +103,9 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 					}
 				}
 
-				SelectedItem = (ListBoxItem)sender;
 				OnSelectionChanged(EventArgs.Empty);
 			}
-			else
+			else if (SelectedItem == sender)
 			{
 				SelectedItem = null;
 				OnSelectionChanged(EventArgs.Empty);

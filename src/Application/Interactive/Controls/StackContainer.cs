@@ -53,6 +53,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             this.orientation = StackOrientations.Vertical;
 
             Items.ItemAdded += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(Items_ItemAdded);
+            Items.ItemInserted += new EventHandler<NotifierList<Control>.NotifierListEventArgs>(Items_ItemAdded);
             Items.Cleared += new EventHandler(Items_Cleared);
             SizeChanged += new EventHandler(StackContainer_SizeChanged);
         }

@@ -473,6 +473,9 @@ namespace FlexNA.Framework.Application.Interactive.Controls
                     selectionPointStart.X = selectionPointEnd.X = textInsertionPoint.X;
                 }
 
+                // The caret's pixel position is recomputed first, so the left check sees the new
+                // caret.
+                updateDrawDependencies();
                 checkLeftExceeded(textInsertionPoint);
             }
         }
