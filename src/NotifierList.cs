@@ -370,11 +370,9 @@ namespace FlexNA.Framework
 
 			if (!this.CancelRemove)
 			{
-				base.Remove(item);
-
-				// Raised even when base.Remove found nothing to remove, since its result is
-				// ignored.
-				OnItemRemoved(new NotifierListEventArgs(item));
+				// Raised only when base.Remove found the item.
+				if (base.Remove(item))
+					OnItemRemoved(new NotifierListEventArgs(item));
 			}
 
 			this.CancelRemove = false;

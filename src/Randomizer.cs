@@ -11,9 +11,9 @@ namespace FlexNA.Framework {
             this.rnd = random_number_generator ?? new Random(DateTime.Now.Millisecond);
         }
         public int RangeInt32(int start, int end) {
-            // Uses end + 1 with truncation, so end is included. For example, 1..6 interpolates in
-            // [1,7) and yields 1 to 6.
-            int res = (int)MathHelper.Lerp((float)start, (float)(end + 1), (float)rnd.NextDouble());
+            // Uses end + 1 rounded down, so end is included. For example, 1..6 interpolates in
+            // [1,7) and yields 1 to 6; -3..3 yields -3 to 3.
+            int res = (int)Math.Floor(MathHelper.Lerp((float)start, (float)(end + 1), (float)rnd.NextDouble()));
             return res;
         }
         public float RangeSingle(float start, float end) {

@@ -51,9 +51,9 @@ namespace FlexNA.Framework
             this.end = end;
             SetRateAndValue(rate);
 
-            // A step at least as large as the whole span finishes at once. Equal start and end
-            // with a non-negative rate count as finished, with value at end.
-            if (rate >= Math.Abs(start - end))
+            // A step at least as large as the whole span finishes at once; the rate's size alone
+            // decides. Equal start and end count as finished, with value at end.
+            if (Math.Abs(rate) >= Math.Abs(start - end))
             {
                 this.value = this.end;
                 this.finished = true;
@@ -98,8 +98,7 @@ namespace FlexNA.Framework
                     finish();
                 
             }
-            
-            if (start < end)
+            else if (start < end)
             {
                 this.value += this.rate;
                 if (this.value >= this.end)

@@ -169,13 +169,8 @@ namespace FlexNA.Framework.Application
             {
                 if (kvpair.Key.Equals(key_label))
                 {
-                    // The key is text the entry owns, so the old "key+value" text is found and
-                    // replaced in the buffer. If a different entry produced the same text, that
-                    // would be replaced too.
-                    text.Replace(kvpair.Key + kvpair.Value, kvpair.Key + value);
-                    // The stored StringBuilder is cleared and refilled in place because
-                    // KeyValuePair is immutable. This also means the builder passed on the first
-                    // call for a key is rewritten by later calls.
+                    // The stored StringBuilder is the writer's own copy. It is cleared and
+                    // refilled in place because KeyValuePair is immutable.
                     kvpair.Value.Remove(0, kvpair.Value.Length);
                     kvpair.Value.Insert(0, value);
                     matchFound = true;
@@ -186,9 +181,18 @@ namespace FlexNA.Framework.Application
             if (!matchFound)
             {
                 KeyValuePair<String, StringBuilder> kvpair =
-                    new KeyValuePair<String, StringBuilder>(key_label, value);
+                    new KeyValuePair<String, StringBuilder>(key_label, new StringBuilder(value.ToString()));
                 entries.Add(kvpair);
                 text.AppendLine(kvpair.Key + kvpair.Value);
+            }
+            else
+            {
+                // The buffer is rebuilt from the entries, so only the updated entry's line changes.
+                text.Clear();
+                foreach (KeyValuePair<String, StringBuilder> kvpair in entries)
+                {
+                    text.AppendLine(kvpair.Key + kvpair.Value);
+                }
             }
         }
 

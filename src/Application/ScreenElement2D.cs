@@ -182,9 +182,9 @@ namespace FlexNA.Framework.Application
 
         public static Texture2D TextureCopy(Texture2D sourceTexture)
         {
-            // The copy is always created with mipmaps, whatever the source has.
+            // The copy has mipmaps only when the source has them, so it has the source's levels.
             Texture2D copy = new Texture2D(sourceTexture.GraphicsDevice,
-                sourceTexture.Width, sourceTexture.Height, true, sourceTexture.Format);
+                sourceTexture.Width, sourceTexture.Height, sourceTexture.LevelCount > 1, sourceTexture.Format);
 
             int width = sourceTexture.Width;
             int height = sourceTexture.Height;

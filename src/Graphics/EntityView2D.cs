@@ -16,12 +16,12 @@ namespace FlexNA.Framework.Graphics
         /// </summary>
         public new Matrix GetTransform()
         {
-            // Unlike the entity transform, this applies +Origin first and ends with -Position, and
-            // it rotates by -Rotation.
-            return Matrix.CreateTranslation(new Vector3(Origin, 0.0f)) *
-                Matrix.CreateScale(new Vector3(Scale, 1.0f)) *
+            // This moves the camera's Position to the origin, rotates by -Rotation, scales, then
+            // moves to Origin, so the camera's Position always maps to Origin.
+            return Matrix.CreateTranslation(new Vector3(-Position, 0.0f)) *
                 Matrix.CreateRotationZ(-Rotation) *
-                Matrix.CreateTranslation(new Vector3(-Position, 0.0f));
+                Matrix.CreateScale(new Vector3(Scale, 1.0f)) *
+                Matrix.CreateTranslation(new Vector3(Origin, 0.0f));
         }
 
         #endregion Methods

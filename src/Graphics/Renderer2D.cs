@@ -680,11 +680,11 @@ namespace FlexNA.Framework.Graphics
                 case ImageLayoutModes.Zoom:
                     // Zoom centers the fitted image in the rectangle. Example: rectangle
                     // 0,0,400,400 and image 400x200 gives Y += 200 - 100, so the image is drawn at
-                    // 0,100. This writes back into _destRect, so the shift stays in the settings
-                    // for later calls.
-                    _destRect.X += _destRect.Width / 2 - adjustedImageWidth / 2;
-                    _destRect.Y += _destRect.Height / 2 - adjustedImageHeight / 2;
-                    base.Draw(texture, new Rectangle(_destRect.X, _destRect.Y, adjustedImageWidth, adjustedImageHeight), sourceRectangle, _tint, _rotation, _origin, _spriteEffect, 0);
+                    // 0,100. The shift is applied to a copy, so the settings stay as they were.
+                    Rectangle zoomRect = _destRect;
+                    zoomRect.X += _destRect.Width / 2 - adjustedImageWidth / 2;
+                    zoomRect.Y += _destRect.Height / 2 - adjustedImageHeight / 2;
+                    base.Draw(texture, new Rectangle(zoomRect.X, zoomRect.Y, adjustedImageWidth, adjustedImageHeight), sourceRectangle, _tint, _rotation, _origin, _spriteEffect, 0);
                     break;
                 case ImageLayoutModes.Tile:
                     // Tile draws a source rectangle larger than the texture; the sampler address

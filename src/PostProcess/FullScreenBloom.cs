@@ -168,9 +168,8 @@ namespace FlexNA.Framework.PostProcess
             sampleOffsets[0] = new Vector2(0);
             float totalWeights = sampleWeights[0];
             
-            // With 15 taps this runs 6 times and fills taps 1 to 12, so the last taps keep weight
-            // 0 and offset 0.
-            for (int i = 0; i < sampleCount / 2 - 1; i++)
+            // With 15 taps this runs 7 times and fills taps 1 to 14.
+            for (int i = 0; i < sampleCount / 2; i++)
             {
                 float weight = MathHelperEx.ComputeGaussian(i + 1, Settings.BlurAmount);
 

@@ -120,6 +120,7 @@ namespace FlexNA.Framework.PostProcess
 			bloom.Settings.BloomThreshold = threshold;
 			bloom.Settings.BloomIntensity = amount;
 
+			bloom.Spread = 1;
 			bloom.Draw(spriteBatch, gameTime);
 		}
 
@@ -134,9 +135,8 @@ namespace FlexNA.Framework.PostProcess
 			bloom.Settings.BaseSaturation = base_saturation;
 			bloom.Settings.BloomSaturation = glow_saturation;
 
-			// Spread is changed only when faceted; otherwise whatever spread the previous call
-			// left stays in effect for the first pass.
-			if (faceted) bloom.Spread = spread;
+			// The first pass uses the spread when faceted, otherwise 1.
+			bloom.Spread = faceted ? spread : 1;
 			bloom.Settings.BlurAmount = spread;
 			bloom.Draw(spriteBatch, gameTime);
 			bloom.Spread = 1;

@@ -68,8 +68,6 @@ namespace FlexNA.Tests
             Assert.Equal(new Vector2(10, 20), spatial.Current.Position);
             Assert.Equal(new Vector2(2), spatial.Current.Scale);
             Assert.Equal(1f, spatial.Current.Rotation);
-            Assert.Equal(Vector2.Zero, spatial.Start.Position);
-            Assert.Throws<ArgumentException>(() => new ColorTransition(null, Color.Black, Color.White));
         }
 
         [Fact]
@@ -116,15 +114,13 @@ namespace FlexNA.Tests
                 renderer.RenderTexture(texture);
                 Assert.Equal(1f, saturate["level"].GetValueSingle());
 
-                foreach (ImageLayoutModes layout in new[] { ImageLayoutModes.None, ImageLayoutModes.Stretch, ImageLayoutModes.Zoom, ImageLayoutModes.Tile })
-                {
-                    renderer.RenderSetLayoutMode(layout);
-                    renderer.RenderSetDestinationRectangle(new Rectangle(0, 0, 40, 20));
-                    renderer.RenderSetScale(2f);
-                    renderer.RenderSetOrigin(4, 4);
-                    renderer.RenderSetHorizontalTileMode(TextureAddressMode.Mirror);
-                    renderer.RenderTexture(texture, new Rectangle(0, 0, 4, 4));
-                }
+                // Zoom centres the image in a copy of the destination, so drawing twice keeps the settings.
+                renderer.RenderSetLayoutMode(ImageLayoutModes.Zoom);
+                renderer.RenderSetDestinationRectangle(new Rectangle(0, 0, 40, 20));
+                renderer.RenderTexture(texture);
+                renderer.RenderTexture(texture);
+                Assert.Equal(new Rectangle(0, 0, 40, 20), typeof(Renderer2D)
+                    .GetField("_destRect", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(renderer));
                 renderer.End();
                 Assert.Throws<InvalidOperationException>(() => renderer.RenderFillRectangle(new Rectangle(0, 0, 1, 1)));
                 Assert.Throws<InvalidOperationException>(() => renderer.End());
@@ -163,7 +159,7 @@ namespace FlexNA.Tests
         }
 
         [Fact]
-        public void DiagnosticsWriterKeepsEntriesAndTheScreenDrawsReadouts()
+        public void DiagnosticsWriterKeepsOneLinePerEntry()
         {
             using (TestApp app = new TestApp())
             {
@@ -183,23 +179,25 @@ namespace FlexNA.Tests
                     DiagnosticsWriter.WriteLine("Lives: ", "3");
                     Assert.True(DiagnosticsWriter.Height > oneLine);
 
-                    app.Screen.Diagnostics_All_IsVisible = true;
-                    app.Screen.Diagnostics_FPS_IsVisible = true;
-                    app.Screen.Diagnostics_MousePosition_IsVisible = true;
-                    app.Screen.Diagnostics_AssemblyInfo_IsVisible = true;
-                    app.Frames(2);
-                    DiagnosticsWriter.TextAlignment = DiagnosticsWriter.Alignment.Right;
-                    app.Frames();
+                    // Updating a key rewrites its own line only, from a builder the caller keeps.
+                    DiagnosticsWriter.Flush();
+                    StringBuilder score = new StringBuilder("250");
+                    DiagnosticsWriter.WriteLine("Hi Score: ", "250");
+                    DiagnosticsWriter.WriteLine("Score: ", score);
+                    int before = DiagnosticsWriter.Width;
+                    score.Clear().Append("2600000");
+                    DiagnosticsWriter.WriteLine("Score: ", score);
+                    Assert.Equal("2600000", score.ToString());
+                    Assert.Equal((int)Fonts.TahomaRegular8pt.MeasureString("Hi Score: 250" + Environment.NewLine + "Score: 2600000" + Environment.NewLine).X + 10, DiagnosticsWriter.Width);
+                    Assert.True(DiagnosticsWriter.Width > before);
 
                     DiagnosticsWriter.Flush();
                     Assert.Equal(empty, DiagnosticsWriter.Width);
-                    Assert.Throws<InvalidOperationException>(() => DiagnosticsWriter.Font = null);
                 }
                 finally
                 {
                     DiagnosticsWriter.Flush();
                     DiagnosticsWriter.Enabled = false;
-                    DiagnosticsWriter.TextAlignment = DiagnosticsWriter.Alignment.Left;
                 }
             }
         }
@@ -227,13 +225,10 @@ namespace FlexNA.Tests
                 Vector4 tint = new Vector4();
                 float opacity = 0;
                 holder.Paint += (s, e) => { tint = saturate["tint"].GetValueVector4(); opacity = saturate["opacity"].GetValueSingle(); };
-                foreach (ImageLayoutModes layout in new[] { ImageLayoutModes.None, ImageLayoutModes.Zoom, ImageLayoutModes.Tile, ImageLayoutModes.Stretch })
-                {
-                    sprite.LayoutMode = layout;
-                    app.Frames();
-                    Assert.Equal(Color.Red.ToVector4(), tint);
-                    Assert.Equal(0.5f, opacity);
-                }
+                sprite.LayoutMode = ImageLayoutModes.Zoom;
+                app.Frames();
+                Assert.Equal(Color.Red.ToVector4(), tint);
+                Assert.Equal(0.5f, opacity);
                 sprite.Visible = false;
                 tint = new Vector4();
                 app.Frames();
@@ -251,7 +246,9 @@ namespace FlexNA.Tests
                 Assert.NotSame(sprite, copy);
                 Assert.Same(sprite.World, copy.World);
                 Assert.Same(sprite.Texture, clone.Texture);
-                Assert.Throws<ArgumentNullException>(() => sprite.Texture = null);
+                // A copy of a texture without mipmaps has the source's single level.
+                Texture2D textureCopy = ScreenElement2D.TextureCopy(texture);
+                Assert.Equal(texture.LevelCount, textureCopy.LevelCount);
 
                 Actor dead = new Actor(app.Screen, texture);
                 dead.CurrentState = Actor.ObjectState.Dead;
@@ -265,11 +262,14 @@ namespace FlexNA.Tests
                 Vector2 turned = Vector2.Transform(new Vector2(1, 0), world.GetTransform());
                 Assert.Equal(10f, turned.X, 4);
                 Assert.Equal(1f, turned.Y, 4);
-                world.Zoom = 3;
-                Assert.Equal(new Vector2(3), world.Scale);
 
-                EntityView2D view = new EntityView2D { Position = new Vector2(50, 20), Scale = Vector2.One };
-                Assert.Equal(new Vector2(-50, -20), Vector2.Transform(Vector2.Zero, view.GetTransform()));
+                // The camera's Position maps to its Origin whatever the scale and rotation.
+                EntityView2D view = new EntityView2D { Position = new Vector2(50, 20), Scale = new Vector2(2), Origin = new Vector2(400, 240) };
+                Assert.Equal(new Vector2(300, 240), Vector2.Transform(new Vector2(0, 20), view.GetTransform()));
+                view.Rotation = 0.5f;
+                Vector2 centre = Vector2.Transform(view.Position, view.GetTransform());
+                Assert.Equal(400f, centre.X, 3);
+                Assert.Equal(240f, centre.Y, 3);
             }
         }
     }

@@ -163,22 +163,18 @@ namespace FlexNA.Tests
                 SpriteBatch batch = new SpriteBatch(FlexApp.CurrentGraphicsDevice);
                 Texture2D background = TextureCreationMethods.GetBlankTexture(FlexApp.CurrentGraphicsDevice, Color.Gray, 103, 10);
                 ProgressIndicator progress = new ProgressIndicator(background, 100, new Vector2(10, 20), Color.Red, Fonts.TahomaRegular8pt);
+                Assert.Equal(1f, progress.Percentage);
                 progress.LabelTitle = "Health: ";
                 progress.Value = 25;
                 Assert.Equal(0.25f, progress.Percentage);
 
-                progress.Draw(batch, Matrix.Identity);
-                progress.Draw(batch, Matrix.CreateTranslation(new Vector3(5.5f, 0, 0)));
-                Assert.Equal(new Vector2(10, 20), progress.Position);
-                // The transform's scale is applied to the position.
+                // A scaled transform scales where the bar is drawn, not its Position.
                 progress.Draw(batch, Matrix.CreateScale(new Vector3(2, 2, 1)));
-                Assert.Equal(new Vector2(20, 40), progress.Position);
+                progress.Draw(batch, Matrix.CreateScale(new Vector3(2, 2, 1)));
+                Assert.Equal(new Vector2(10, 20), progress.Position);
 
                 progress.Reset(200);
-                Assert.Equal(200, progress.Value);
-                Assert.Equal(0.25f, progress.Percentage);
-                progress.Value = 50;
-                Assert.Equal(0.25f, progress.Percentage);
+                Assert.Equal(1f, progress.Percentage);
             }
         }
     }

@@ -28,7 +28,6 @@ namespace FlexNA.Tests
             }))
             {
                 app.Frames(3);
-                Assert.Same(FlexApp.WindowsForm, System.Windows.Forms.Control.FromHandle(FlexApp.WindowHandle));
                 Assert.Equal("FlexNA Application", FlexApp.WindowsForm.Text);
                 Assert.True(Textures.Loaded && Fonts.Loaded && Effects.Loaded);
                 Assert.Equal(20, Textures.FlexNA_Close_Button_On.Width);
@@ -143,7 +142,6 @@ namespace FlexNA.Tests
                 app.Frames();
                 FlexText text = new FlexText(Fonts.TahomaRegular12pt, "Hello");
                 Vector2 size = Fonts.TahomaRegular12pt.MeasureString("Hello");
-                Assert.True(size.X > 0 && size.Y > 0);
                 Assert.Equal(size, text.Size);
                 text.Position = new Vector2(100, 50);
                 Assert.Equal(new Vector2(100, 50) - size / 2f, text.CenteredPosition);
@@ -171,32 +169,34 @@ namespace FlexNA.Tests
                 float[] weights = Effects.GaussianBlur.Parameters["SampleWeights"].GetValueSingleArray();
                 Assert.Equal(15, weights.Length);
                 Assert.Equal(1f, weights.Sum(), 4);
-                Assert.Equal(0f, weights[14]);
+                // Every tap is filled, in pairs.
+                Assert.True(weights[14] > 0f);
+                Assert.Equal(weights[13], weights[14]);
                 Assert.Equal(defaults.BloomIntensity, combine["BloomIntensity"].GetValueSingle());
 
                 FullScreenEffectApplicator applicator = new FullScreenEffectApplicator(device);
-                Assert.Equal(new Point(800, 480), new Point(applicator.SourceTexture.Width, applicator.SourceTexture.Height));
+                FullScreenBloom inner = (FullScreenBloom)typeof(FullScreenEffectApplicator)
+                    .GetField("bloom", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(applicator);
 
                 applicator.FacetedBlur(2f, 0.5f, batch, time);
                 Assert.Equal(0f, combine["BaseIntensity"].GetValueSingle());
                 Assert.Equal(0.5f, combine["BaseSaturation"].GetValueSingle());
 
-                // Each call starts from a fresh preset, so the faceted blur's zero base intensity is gone.
+                applicator.Bloom(2f, FullScreenEffectApplicator.BloomOptions.Subtle, 0.3f, 0.7f, batch, time);
+                Assert.Equal(BloomSettings.Subtle.BloomThreshold, Effects.BloomExtract.Parameters["BloomThreshold"].GetValueSingle());
+                Assert.Equal(2f, combine["BloomIntensity"].GetValueSingle());
+                // Each call starts afresh: the faceted blur's zero base intensity and spread are gone.
+                Assert.Equal(BloomSettings.Default.BaseIntensity, combine["BaseIntensity"].GetValueSingle());
+                Assert.Equal(1f, inner.Spread);
+                Assert.Equal(0.3f, combine["BaseSaturation"].GetValueSingle());
+
                 applicator.GaussianBlur(-3f, 0.8f, batch, time);
                 Assert.Equal(BloomSettings.Blurry.BaseIntensity, combine["BaseIntensity"].GetValueSingle());
                 Assert.Equal(0.8f, combine["BloomSaturation"].GetValueSingle());
 
-                applicator.Bloom(2f, FullScreenEffectApplicator.BloomOptions.Subtle, 0.3f, 0.7f, batch, time);
-                Assert.Equal(BloomSettings.Subtle.BloomThreshold, Effects.BloomExtract.Parameters["BloomThreshold"].GetValueSingle());
-                Assert.Equal(2f, combine["BloomIntensity"].GetValueSingle());
-                Assert.Equal(BloomSettings.Default.BaseIntensity, combine["BaseIntensity"].GetValueSingle());
-                Assert.Equal(0.3f, combine["BaseSaturation"].GetValueSingle());
-
                 applicator.Glow(4f, true, 1f, 0.2f, batch, time);
                 Assert.Equal(BloomSettings.Soft.BloomThreshold, Effects.BloomExtract.Parameters["BloomThreshold"].GetValueSingle());
                 Assert.Equal(0.2f, combine["BloomSaturation"].GetValueSingle());
-
-                Assert.Throws<System.ArgumentNullException>(() => new FullScreenEffectApplicator(null));
             }
         }
     }

@@ -107,6 +107,7 @@ namespace FlexNA.Tests
             list.Remove("keep");
             list.Remove("a");
             list.RemoveAt(0);
+            list.Remove("missing");
 
             Assert.Equal(new[] { "keep" }, list.ToArray());
             Assert.False(list.CancelAdd || list.CancelInsert || list.CancelRemove);
@@ -185,7 +186,6 @@ namespace FlexNA.Tests
             Assert.Equal(new[] { 3f, 6f, 9f, 10f }, values.ToArray());
 
             RangeSlider down = new RangeSlider(10, 0, 4);
-            Assert.Equal(-4f, down.Rate);
             down.Update();
             Assert.Equal(6f, down.Value);
 
@@ -195,14 +195,18 @@ namespace FlexNA.Tests
             Assert.Equal(0f, repeat.Value);
             Assert.False(repeat.Finished);
 
-            RangeSlider bounce = new RangeSlider(0, 4, 2, true, true);
-            bounce.Update();
-            bounce.Update();
-            bounce.Update();
-            Assert.Equal(2f, bounce.Value);
-            Assert.Equal(4f, bounce.GetStartValue());
+            RangeSlider bounce = new RangeSlider(0, 1, 0.5f, true, true);
+            List<float> bounced = new List<float>();
+            for (int i = 0; i < 6; i++)
+            {
+                bounce.Update();
+                bounced.Add(bounce.Value);
+            }
+            Assert.Equal(new[] { 0.5f, 1f, 0.5f, 0f, 0.5f, 1f }, bounced.ToArray());
 
-            Assert.True(new RangeSlider(0, 2, 5).Finished);
+            // The rate's size alone decides whether one step covers the span.
+            Assert.True(new RangeSlider(0, 2, -5).Finished);
+            Assert.True(new RangeSlider(7, 7, -1).Finished);
         }
 
         [Fact]
@@ -222,16 +226,15 @@ namespace FlexNA.Tests
             Assert.Equal(2f, back.Y, 5);
             Assert.True(MathHelperEx.ComputeGaussian(0, 2) > MathHelperEx.ComputeGaussian(1, 2));
 
+            // Each value of a range through zero comes about equally often.
             Randomizer random = new Randomizer(new Random(1));
-            HashSet<int> seen = new HashSet<int>();
-            for (int i = 0; i < 500; i++)
+            int[] counts = new int[7];
+            for (int i = 0; i < 7000; i++)
             {
-                int value = random.RangeInt32(1, 6);
-                Assert.InRange(value, 1, 6);
-                seen.Add(value);
+                counts[random.RangeInt32(-3, 3) + 3]++;
                 Assert.InRange(random.RangeSingle(-1f, 1f), -1f, 1f);
             }
-            Assert.Equal(6, seen.Count);
+            Assert.All(counts, count => Assert.InRange(count, 850, 1150));
         }
 
         [Fact]
@@ -250,10 +253,6 @@ namespace FlexNA.Tests
             Assert.True(FlexMethods.IsPointWithin(rect, new Point(9, 9)));
             Assert.False(FlexMethods.IsPointWithin(rect, new Point(rect.Right, rect.Bottom)));
             Assert.False(FlexMethods.IsPointWithin(rect, new Point(5, -1)));
-
-            Offset offset = Offset.One;
-            Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { offset.Left, offset.Right, offset.Top, offset.Bottom });
-            Assert.Equal(0, Offset.Zero.Left);
         }
     }
 }

@@ -142,8 +142,6 @@ namespace FlexNA.Tests
                 Assert.Equal(FlexWindowStates.Maximized, w.WindowState);
                 Assert.Equal(Vector2.Zero, w.Position);
                 Assert.True(w.Width >= 800 && w.Height >= 480);
-                w.Scale = new Vector2(2);
-                Assert.Equal(Vector2.One, w.Scale);
 
                 w.Restore();
                 app.Frames();

@@ -92,15 +92,17 @@ namespace FlexNA.Framework.Application.Gaming
 
         public void Reset(float newMaxDamage)
         {
-            // Only the value and the maximum are set here, and both get the same number. The
-            // percentage and fill width change only when Value is next assigned.
-            this.curValue = this.maxValue = newMaxDamage;
+            // The value and the maximum get the same number, and Value recomputes the percentage
+            // and fill width.
+            this.maxValue = newMaxDamage;
+            this.Value = newMaxDamage;
         }
 
         public ProgressIndicator(Texture2D progressBarBG, float maxDamage, Vector2 position, Color fillTint, SpriteFont statusTextFont)
         {
             this.curValue = this.maxValue = maxDamage;
             this.progressBarTexture = progressBarBG;
+            this.Value = maxDamage;
             this.position = position;
             // A 1×1 white texture is stretched to the fill rectangle and tinted with fillTint.
             this.fillTexture = new Texture2D(progressBarBG.GraphicsDevice, 1, 1);
@@ -126,13 +128,13 @@ namespace FlexNA.Framework.Application.Gaming
             transform.Decompose(out scale, out orientation, out translation);
             translation = new Vector3((float)Math.Ceiling(translation.X), (float)Math.Ceiling(translation.Y), (float)Math.Ceiling(translation.Z));
 
-            position = position * new Vector2(scale.X, scale.Y);
+            Vector2 scaledPosition = position * new Vector2(scale.X, scale.Y);
 
             scale = new Vector3(1, 1, 1);
 
             transform = Matrix.CreateScale(scale) * Matrix.CreateTranslation(translation); 
 
-            Vector2 drawPos = new Vector2((float)Math.Ceiling(this.position.X), (float)Math.Ceiling(this.position.Y));
+            Vector2 drawPos = new Vector2((float)Math.Ceiling(scaledPosition.X), (float)Math.Ceiling(scaledPosition.Y));
 
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, transform);
 
