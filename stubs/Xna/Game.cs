@@ -7,16 +7,14 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Microsoft.Xna.Framework
 {
-    /// <summary>Time since the game started and since the last frame.</summary>
+    /// <summary>Time since the last frame.</summary>
     public class GameTime
     {
-        public GameTime(TimeSpan totalGameTime, TimeSpan elapsedGameTime)
+        public GameTime(TimeSpan elapsedGameTime)
         {
-            this.TotalGameTime = totalGameTime;
             this.ElapsedGameTime = elapsedGameTime;
         }
 
-        public TimeSpan TotalGameTime { get; private set; }
         public TimeSpan ElapsedGameTime { get; private set; }
     }
 
@@ -110,10 +108,6 @@ namespace Microsoft.Xna.Framework
         {
         }
 
-        protected virtual void UnloadContent()
-        {
-        }
-
         public virtual void Draw(GameTime gameTime)
         {
         }
@@ -177,7 +171,6 @@ namespace Microsoft.Xna.Framework
         private readonly System.Windows.Forms.Form form;
         private System.Windows.Forms.Timer timer;
         private bool initialized;
-        private TimeSpan totalTime;
 
         public Game()
         {
@@ -242,8 +235,7 @@ namespace Microsoft.Xna.Framework
 
         private void tick()
         {
-            this.totalTime += frameTime;
-            GameTime gameTime = new GameTime(this.totalTime, frameTime);
+            GameTime gameTime = new GameTime(frameTime);
             this.Update(gameTime);
             this.Draw(gameTime);
         }

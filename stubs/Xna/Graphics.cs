@@ -12,26 +12,19 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public enum DepthFormat
     {
-        None,
-        Depth16,
-        Depth24,
-        Depth24Stencil8
+        Depth24
     }
 
     public enum RenderTargetUsage
     {
-        DiscardContents,
-        PreserveContents,
-        PlatformContents
+        PreserveContents
     }
 
     public enum SpriteSortMode
     {
         Deferred,
         Immediate,
-        Texture,
-        BackToFront,
-        FrontToBack
+        BackToFront
     }
 
     [Flags]
@@ -44,9 +37,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public enum TextureAddressMode
     {
-        Wrap,
-        Clamp,
-        Mirror
+        Wrap
     }
 
     /// <summary>How colours are blended; only the two named states exist.</summary>

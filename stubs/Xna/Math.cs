@@ -3,13 +3,10 @@ using System;
 
 namespace Microsoft.Xna.Framework
 {
-    /// <summary>Which of four players a device belongs to.</summary>
+    /// <summary>Which player a device belongs to.</summary>
     public enum PlayerIndex
     {
-        One,
-        Two,
-        Three,
-        Four
+        One
     }
 
     /// <summary>Scalar helpers.</summary>
@@ -133,11 +130,6 @@ namespace Microsoft.Xna.Framework
         public Point(int x, int y) { this.X = x; this.Y = y; }
 
         public static Point Zero { get { return new Point(0, 0); } }
-
-        public static bool operator ==(Point a, Point b) { return a.X == b.X && a.Y == b.Y; }
-        public static bool operator !=(Point a, Point b) { return !(a == b); }
-        public override bool Equals(object obj) { return obj is Point && this == (Point)obj; }
-        public override int GetHashCode() { return this.X ^ (this.Y * 397); }
     }
 
     /// <summary>An integer rectangle: Right = X + Width, Bottom = Y + Height.</summary>
@@ -168,11 +160,6 @@ namespace Microsoft.Xna.Framework
             this.X += offsetX;
             this.Y += offsetY;
         }
-
-        public static bool operator ==(Rectangle a, Rectangle b) { return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height; }
-        public static bool operator !=(Rectangle a, Rectangle b) { return !(a == b); }
-        public override bool Equals(object obj) { return obj is Rectangle && this == (Rectangle)obj; }
-        public override int GetHashCode() { return this.X ^ (this.Y * 397) ^ (this.Width * 7919) ^ (this.Height * 104729); }
     }
 
     /// <summary>A 4x4 matrix for row vectors.</summary>

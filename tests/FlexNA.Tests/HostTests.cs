@@ -159,7 +159,7 @@ namespace FlexNA.Tests
                 app.Frames();
                 GraphicsDevice device = FlexApp.CurrentGraphicsDevice;
                 SpriteBatch batch = new SpriteBatch(device);
-                GameTime time = new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromSeconds(1 / 60.0));
+                GameTime time = new GameTime(System.TimeSpan.FromSeconds(1 / 60.0));
                 EffectParameterCollection combine = Effects.BloomCombine.Parameters;
 
                 FullScreenBloom bloom = new FullScreenBloom(device);
