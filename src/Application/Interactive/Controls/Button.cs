@@ -52,11 +52,6 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             this.captionLabel.AutoSize = false;
             this.Controls.Add(this.captionLabel);
 
-            // The colours are saved here so that untoggling before any toggle restores these
-            // defaults.
-            savedBackColor = (Color)BackColor;
-            savedForeColor = (Color)captionLabel.ForeColor;
-
             // set default highlight animation
             HighlightEffect = new TransitionEffect();
             // Highlight brightens the tint from white to a bluish grey; alpha has a zero rate, so
