@@ -166,6 +166,9 @@ namespace FlexNA.Tests
                 box.ToggleChecked(false);
                 Assert.False(box.IsChecked);
                 Assert.False(box.CheckButton.CaptionLabel.Visible);
+
+                // The box's button has the box as its EffectCapturer; releasing the window returns.
+                window.Dispose();
             }
         }
 

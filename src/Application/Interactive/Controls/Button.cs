@@ -706,12 +706,15 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 
         public override void Dispose()
         {
-            // The EffectCapturer is disposed together with this button.
+            // The EffectCapturer is disposed together with this button. It is let go first, so a
+            // capturer that holds this button returns when its Dispose comes back here.
             base.Dispose();
 
             if (effectCapturer != null)
             {
-                effectCapturer.Dispose();
+                Control capturer = effectCapturer;
+                effectCapturer = null;
+                capturer.Dispose();
             }
         }
 
