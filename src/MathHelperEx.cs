@@ -22,7 +22,7 @@ namespace FlexNA.Framework
 
         public static float ComputeGaussian(float point, float radius)
         {
-            return (float)((1.0 / Math.Sqrt(2.0 * Math.PI * radius)) * Math.Exp(-(point * point) / (2 * radius * radius)));
+            return (float)((1.0 / (Math.Sqrt(2.0 * Math.PI) * radius)) * Math.Exp(-(point * point) / (2 * radius * radius)));
         }
 
         /// <summary>

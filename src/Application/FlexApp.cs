@@ -338,6 +338,8 @@ namespace FlexNA.Framework.Application
 
             if (FlexApp.WindowsForm != null)
                 FlexApp.WindowsForm.Dispose();
+
+            base.Dispose(disposing);
         }
 
         #region Update and Draw

@@ -79,8 +79,9 @@ namespace FlexNA.Framework.Application
             this.Tint = tint;
             this.Visible = true;
             this.Enabled = true;
-            // This replaces the randomizer that the base constructor already created.
-            this.randomizer = new Randomizer(new Random(DateTime.Now.Millisecond));
+            // This replaces the randomizer that the base constructor already created. Each element
+            // gets its own seed, also when many are created within the same millisecond.
+            this.randomizer = new Randomizer(new Random(Guid.NewGuid().GetHashCode()));
             this.BlendState = BlendState.AlphaBlend;
             this.Saturation = 1.0f;
         }
@@ -102,10 +103,10 @@ namespace FlexNA.Framework.Application
             // then draw a backdrop.
             if (this.BackColor.A_Int > 0)
             {
-                // The backdrop is drawn with a zero origin, so its position is shifted by Origin
-                // times Scale to line it up with the image's top left before rotation.
-                this.renderer2D.RenderSetPosition(this.World.Position - this.World.Origin*this.World.Scale);
-                this.renderer2D.RenderSetOrigin(Vector2.Zero);
+                // The backdrop's 1x1 texture takes Origin as a fraction of Width by Height, so it
+                // lines up with the image and rotates about the same point.
+                this.renderer2D.RenderSetPosition(this.World.Position);
+                this.renderer2D.RenderSetOrigin(this.World.Origin / new Vector2(this.Width, this.Height));
                 this.renderer2D.RenderSetTint(this.BackColor);
                 this.renderer2D.RenderSetScale(this.World.Scale * new Vector2(this.Width, this.Height));
                 // The backdrop alpha is multiplied by the element's opacity. With BackColor alpha
@@ -147,9 +148,7 @@ namespace FlexNA.Framework.Application
                     switch (ZoomLayoutPosition)
                     {
                         case ZoomLayoutPositions.Centered:
-                            // The integer division of texture height by 2 drops half a pixel for
-                            // odd heights before the zoom is applied.
-                            worldPosition += new Vector2(0, this.Height / 2f - this._texture.Height / 2 * textureZoom);
+                            worldPosition += new Vector2(0, this.Height / 2f - this._texture.Height / 2f * textureZoom);
                             break;
 
                         case ZoomLayoutPositions.Bottom:
@@ -190,8 +189,8 @@ namespace FlexNA.Framework.Application
             int height = sourceTexture.Height;
             int pixelCount = width * height;
 
-            // Each level halves the previous size. A 256x128 texture copies 256x128, then 128x64,
-            // then 64x32, and so on.
+            // Each level halves the previous size, down to one pixel. A 256x128 texture copies
+            // 256x128, then 128x64, then 64x32, and so on to 2x1 and 1x1.
             for (int i = 0; i < copy.LevelCount; i++)
             {
                 Color[] data = new Color[pixelCount];
@@ -199,8 +198,8 @@ namespace FlexNA.Framework.Application
                 sourceTexture.GetData(i, null, data, 0, pixelCount);
                 copy.SetData(i, null, data, 0, pixelCount);
 
-                width /= 2;
-                height /= 2;
+                width = Math.Max(1, width / 2);
+                height = Math.Max(1, height / 2);
                 pixelCount = width * height;
             }
 
@@ -279,8 +278,7 @@ namespace FlexNA.Framework.Application
 
         public override void Dispose()
         {
-            // Only the texture is disposed here. The base Dispose is not called, so the renderer
-            // and screen are left alone.
+            // Only the texture is disposed here. The renderer and screen belong to the screen.
             if (this._texture != null)
             {
                 this._texture.Dispose();

@@ -539,9 +539,9 @@ namespace FlexNA.Framework.Graphics
             // A new RasterizerState has default values, with scissor testing off.
             if (rasterizerState == null) rasterizerState = new RasterizerState();
             if (transform == null) transform = Matrix.Identity;
-            // BackToFront sorting with every Render* call using layer depth 0. The saturate effect
-            // is stored for the technique and parameter calls on each draw.
-            Begin(SpriteSortMode.BackToFront, blendState, samplerState, depthStencilState, rasterizerState, Resources.Effects.Saturate, transform.Value);
+            // Immediate mode draws each Render* call as it is made, in call order, with the saturate
+            // effect's technique, parameters and sampler state of that call.
+            Begin(SpriteSortMode.Immediate, blendState, samplerState, depthStencilState, rasterizerState, Resources.Effects.Saturate, transform.Value);
 
             
         }
@@ -565,7 +565,7 @@ namespace FlexNA.Framework.Graphics
             ResetRenderSettings();
             // A null blend state is passed through, and XNA SpriteBatch then uses alpha blending.
             // The sampler and depth states are null and use SpriteBatch defaults.
-            Begin(SpriteSortMode.BackToFront, blendState, null, null, rasterizerState, Resources.Effects.Saturate, transform.Value);
+            Begin(SpriteSortMode.Immediate, blendState, null, null, rasterizerState, Resources.Effects.Saturate, transform.Value);
 
         }
 

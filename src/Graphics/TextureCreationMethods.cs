@@ -100,6 +100,11 @@ namespace FlexNA.Framework.Graphics
                 gfx.DrawRectangle(pen, rect.X, rect.Y, rect.Width, rect.Height);
             }
 
+            // The drawing is complete, so the GDI+ objects are released.
+            gfx.Dispose();
+            pen.Dispose();
+            brush.Dispose();
+
             Texture2D retTex = createTexture2D(graphicsDevice, ref rect, bitmap);
 
             return retTex;
@@ -141,6 +146,11 @@ namespace FlexNA.Framework.Graphics
             {
                 gfx.DrawEllipse(pen, rect);
             }
+
+            // The drawing is complete, so the GDI+ objects are released.
+            gfx.Dispose();
+            pen.Dispose();
+            brush.Dispose();
 
             Texture2D retTex = createTexture2D(graphicsDevice, ref rect, bitmap);
 
@@ -215,6 +225,7 @@ namespace FlexNA.Framework.Graphics
             }
 
             texture.SetData<Microsoft.Xna.Framework.Color>(c);
+            bitmap.Dispose();
 
             return texture;
         }

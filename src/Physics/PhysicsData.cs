@@ -181,13 +181,14 @@ namespace FlexNA.Framework.Physics
         }
 
         /// <summary>
-        /// Applies a force to an object by increasing its speed.
+        /// Applies a force to an object by increasing its speed: the incoming mass times its
+        /// acceleration, divided by this object's mass.
         /// </summary>
         public void ApplyForce(float incomingMass, Vector2 incomingAcceleration)
         {
             // Each call goes through the Velocity setter, which overwrites previousState, so two
             // calls in one step make acceleration show only the last one.
-            Velocity += incomingAcceleration / incomingMass;
+            Velocity += incomingMass * incomingAcceleration / Mass;
         }
 
         /// <summary>

@@ -100,11 +100,13 @@ namespace FlexNA.Framework.PostProcess
 					break;
 			}
 
-			// This intensity and the chosen preset are overwritten by the overload below, which
-			// resets to the default settings and keeps only the threshold read here.
+			// The chosen preset keeps its threshold, blur and base intensity.
 			bloom.Settings.BloomIntensity = amount;
+			bloom.Settings.BaseSaturation = base_saturation;
+			bloom.Settings.BloomSaturation = bloom_saturation;
 
-			Bloom(amount, bloom.Settings.BloomThreshold, base_saturation, bloom_saturation, spriteBatch, gameTime);
+			bloom.Spread = 1;
+			bloom.Draw(spriteBatch, gameTime);
 		}
 
 		public void Bloom(float amount, float threshold, float base_saturation, float bloom_saturation, SpriteBatch spriteBatch, GameTime gameTime)

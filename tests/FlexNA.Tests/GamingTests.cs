@@ -42,6 +42,8 @@ namespace FlexNA.Tests
                 stage.Sprites.Add(other);
                 stage.Player = player;
                 stage.Show();
+                // Each actor draws its own copy of the shared texture.
+                Assert.NotSame(texture, player.Texture);
 
                 app.Frames(3);
                 Assert.Equal(new Vector2(106, 103), player.World.Position);

@@ -184,6 +184,7 @@ namespace FlexNA.Tests
 
                 applicator.Bloom(2f, FullScreenEffectApplicator.BloomOptions.Subtle, 0.3f, 0.7f, batch, time);
                 Assert.Equal(BloomSettings.Subtle.BloomThreshold, Effects.BloomExtract.Parameters["BloomThreshold"].GetValueSingle());
+                Assert.Equal(BloomSettings.Subtle.BlurAmount, inner.Settings.BlurAmount);
                 Assert.Equal(2f, combine["BloomIntensity"].GetValueSingle());
                 // Each call starts afresh: the faceted blur's zero base intensity and spread are gone.
                 Assert.Equal(BloomSettings.Default.BaseIntensity, combine["BaseIntensity"].GetValueSingle());

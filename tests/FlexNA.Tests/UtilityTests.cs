@@ -79,7 +79,8 @@ namespace FlexNA.Tests
             Assert.Equal(1.5f, physics.GetTangentialSpeed());
             Assert.Equal(16f / 3f, physics.GetCentripetalAcceleration(), 4);
 
-            physics.ApplyForce(2f, new Vector2(2, 2));
+            // Mass 1 times (2, 2), divided by the object's mass of 2.
+            physics.ApplyForce(1f, new Vector2(2, 2));
             Assert.Equal(new Vector2(5, 1), physics.Velocity);
             Assert.Equal(new Vector2(1, 1), physics.GetAcceleration());
 

@@ -35,18 +35,17 @@ namespace FlexNA.Framework.Application.Gaming
             expirationEnabled = false;
             expirationTime = 0;
 
-            // The pixel data is read from a private copy, so later SetData calls on this actor's
-            // texture data do not alter the shared source texture.
-            texture = CloneTexture(texture);
+            // The actor draws a private copy, so later SetData calls on this actor's texture do
+            // not alter the shared source texture.
+            Texture = texture = CloneTexture(texture);
             textureData = new Color[texture.Width * texture.Height];
             texture.GetData<Color>(textureData);
 
-            rnd = new Random(DateTime.Now.Millisecond);
+            rnd = new Random(Guid.NewGuid().GetHashCode());
         }
 
         /// <summary>
-        /// Copies each mip level; every level halves both sides, and the loop stops once a level
-        /// would have no pixels.
+        /// Copies each mip level; every level halves both sides, down to one pixel.
         /// </summary>
         private static Texture2D CloneTexture(Texture2D sourceTexture)
         {
@@ -68,17 +67,13 @@ namespace FlexNA.Framework.Application.Gaming
 
             for (int currentLevel = 0; currentLevel < cloned.LevelCount; currentLevel++)
             {
-                // Guards non-square textures where one side reaches zero before the level count
-                // runs out.
-                if (totalPixels <= 0) break;
-
                 Color[] textureData = new Color[totalPixels];
                 sourceTexture.GetData<Color>(currentLevel, null, textureData, 0, totalPixels);
 
                 cloned.SetData<Color>(currentLevel, null, textureData, 0, totalPixels);
 
-                width /= 2;
-                height /= 2;
+                width = Math.Max(1, width / 2);
+                height = Math.Max(1, height / 2);
                 totalPixels = width * height;
             }
 

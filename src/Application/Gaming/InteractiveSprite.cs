@@ -80,18 +80,16 @@ namespace FlexNA.Framework.Application.Gaming
             physics = initialPhysics;
             collisionOptions = initialCollisionOptions;
 
-            // Seeding from the millisecond means sprites built within the same millisecond get
-            // identical sequences.
-            rnd = new Random(DateTime.Now.Millisecond);
+            // Each sprite gets its own seed, also when many are built within the same millisecond.
+            rnd = new Random(Guid.NewGuid().GetHashCode());
         }
 
 
         public virtual void Update(GameTime gameTime, float time = 1)
         {
-            // Velocity is scaled by time but angular speed is not, so rotation advances by a fixed
-            // step per call whatever the time factor.
+            // Velocity and angular speed are both scaled by the time factor.
             World.Position += Physics.Velocity * time;
-            World.Rotation += Physics.AngularSpeed;
+            World.Rotation += Physics.AngularSpeed * time;
         }
 
         public virtual bool CollidesWith(InteractiveSprite checkSprite)

@@ -115,9 +115,8 @@ namespace FlexNA.Framework.Application._be
             // The renderer belongs to the screen, so every entity created on one screen shares the
             // same Renderer2D.
             this.renderer2D = screen.Renderer2D;
-            // The seed is only the current millisecond (0 to 999), so entities created in the same
-            // millisecond get identical random sequences.
-            this.randomizer = new Randomizer(new Random(DateTime.Now.Millisecond));
+            // Each entity gets its own seed, also when many are created within the same millisecond.
+            this.randomizer = new Randomizer(new Random(Guid.NewGuid().GetHashCode()));
 
             this.Opacity = 1.0f;
             this.FlipMode = SpriteEffects.None;
@@ -125,10 +124,10 @@ namespace FlexNA.Framework.Application._be
 
         public virtual void Dispose()
         {
-            // Disposing an entity also disposes the shared renderer and its screen. Any other
-            // entity on that screen is affected.
-            if (this.renderer2D != null) this.renderer2D.Dispose();
-            if (this.MyScreen != null) this.MyScreen.Dispose();
+            // The renderer and the screen are shared with every other entity on the screen, so the
+            // entity only lets go of them.
+            this.renderer2D = null;
+            this.MyScreen = null;
         }
     }
 }
