@@ -128,9 +128,12 @@ namespace FlexNA.Tests
                 w.MaximizeEnabled = true;
                 int closed = 0;
                 w.Closed += (s, e) => closed++;
-                // Each load keeps one set of title bar buttons and handlers.
+                // Each load keeps one set of title bar buttons and handlers. The title bar is
+                // hidden for a frame, and its buttons work again once it is shown.
+                w.ShowTitleBar = false;
                 w.Show();
                 app.Frames();
+                w.ShowTitleBar = true;
                 w.Unload();
                 app.Frames();
                 w.Show();
@@ -292,9 +295,10 @@ namespace FlexNA.Tests
             {
                 app.Frames();
                 FlexWindowManagerDialog dialog = new FlexWindowManagerDialog(app.Screen);
-                dialog.Show();
+                // Registered before the dialog itself is loaded.
                 FlexWindow w = window(app, 20, 20, "Managed");
                 w.Show();
+                dialog.Show();
                 app.Frames();
 
                 ListBox list = dialog.Controls.OfType<ListBox>().Single();

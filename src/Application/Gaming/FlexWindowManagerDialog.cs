@@ -28,7 +28,9 @@ namespace FlexNA.Framework.Application.Gaming
         public FlexWindowManagerDialog(Screen screen)
             : base(screen)
         {
-            // The handler adds to lbFlexWindows, which only exists once OnLoaded has run.
+            // The list box exists before the handler is attached, so windows registered before
+            // OnLoaded runs are listed too.
+            lbFlexWindows = new ListBox(screen);
             screen.RegisteredFlexWindows.ItemAdded += new EventHandler<NotifierList<FlexWindow>.NotifierListEventArgs>(RegisteredFlexWindows_ItemAdded);
             TopMost = true;
         }
@@ -48,7 +50,6 @@ namespace FlexNA.Framework.Application.Gaming
             Position = new Vector2(MyScreen.GraphicsDevice.PresentationParameters.BackBufferWidth / 2,
                                    MyScreen.GraphicsDevice.PresentationParameters.BackBufferHeight / 2);
 
-            lbFlexWindows = new ListBox(MyScreen);
             lbFlexWindows.Width = 300;
             lbFlexWindows.Height = ClientHeight;
             lbFlexWindows.Frame = Frames.CreateSimpleFrame(1, 0, 0, Color.DimGray, null, null);

@@ -392,8 +392,10 @@ namespace FlexNA.Framework.Application.Interactive
             // IconControl is never null when Load reaches this point, so the else branch keeps the
             // current icon texture.
             Camera = new EntityWorld2D();
+            // The window's controls dispose their images with it, so they get their own copies
+            // of the built-in textures, which every window shares.
             if (IconControl == null)
-                IconControl = new Control(MyScreen, Textures.FlexNA_Icon);
+                IconControl = new Control(MyScreen, ScreenElement2D.TextureCopy(Textures.FlexNA_Icon));
             else
                 IconControl = new Control(MyScreen, IconTexture);
             if (title_font == null)
@@ -419,7 +421,7 @@ namespace FlexNA.Framework.Application.Interactive
 
             //------Close Button
             CloseButton.BlendState = BlendState.AlphaBlend;
-            CloseButton.BackgroundImage = Textures.FlexNA_Close_Button_Off;
+            CloseButton.BackgroundImage = ScreenElement2D.TextureCopy(Textures.FlexNA_Close_Button_Off);
             CloseButton.BackColor = Color.Transparent;
             CloseButton.Width = CloseButton.BackgroundImage.Width;
             CloseButton.Height = CloseButton.BackgroundImage.Height;
@@ -441,7 +443,7 @@ namespace FlexNA.Framework.Application.Interactive
             //----Maximize Button
             MaximizeButton.Width = CloseButton.Width;
             MaximizeButton.Height = CloseButton.Height;
-            MaximizeButton.BackgroundImage = Textures.FlexNA_Maximize_Button_Off;
+            MaximizeButton.BackgroundImage = ScreenElement2D.TextureCopy(Textures.FlexNA_Maximize_Button_Off);
             MaximizeButton.BackColor = Color.Transparent;
             MaximizeButton.BackgroundImageLayout = ImageLayoutModes.Stretch;
             MaximizeButton.HighlightEffect.ImageTransition = new ImageTransition(Textures.FlexNA_Maximize_Button_On, 0.0F, 1.0F, 0.2F);
@@ -463,7 +465,7 @@ namespace FlexNA.Framework.Application.Interactive
             //----Restore Button
             RestoreButton.Width = MaximizeButton.Width;
             RestoreButton.Height = MaximizeButton.Height;
-            RestoreButton.BackgroundImage = Textures.FlexNA_Restore_Button_Off;
+            RestoreButton.BackgroundImage = ScreenElement2D.TextureCopy(Textures.FlexNA_Restore_Button_Off);
             RestoreButton.BackColor = Color.Transparent;
             RestoreButton.BackgroundImageLayout = ImageLayoutModes.Stretch;
             RestoreButton.HighlightEffect.ImageTransition = new ImageTransition(Textures.FlexNA_Restore_Button_On, 0.0F, 1.0F, 0.2F);
@@ -862,6 +864,8 @@ namespace FlexNA.Framework.Application.Interactive
 
             if (MaximizeEnabled)
             {
+                MaximizeButton.Enabled = true;
+                RestoreButton.Enabled = true;
                 MaximizeButton.mouseCanEnter = true;
                 MaximizeButton.Position = CloseButton.Position - new Vector2(MaximizeButton.Width, 0);
                 MaximizeButton.Update(gameTime);

@@ -246,6 +246,10 @@ namespace FlexNA.Framework.Application.Interactive
 			{
 				this.fws_to_be_removed.Add(e.Item);
 			}
+			// The handlers attached when the window was added are detached, so a window added
+			// again has one of each.
+			e.Item.GotFocus -= new EventHandler(Item_GotFocus);
+			e.Item.Closed -= new EventHandler(Item_Closed);
 
 			this.updateListNeedsResorting = true;
 			this.drawListNeedsResorting = true;
@@ -572,6 +576,13 @@ namespace FlexNA.Framework.Application.Interactive
 			msg.Key = e.KeyCode;
 			msg.Shift = e.Shift;
 			FlexMethods.DecodeAndDispatchKeyPress(msg, this);
+
+			// As for the mouse, a shown modal window takes the keys alone.
+			if (this.ModalFlexWindow != null)
+			{
+				this.ModalFlexWindow.ProcessMessage(msg);
+				return;
+			}
 
 			this.refreshUpdateList();
 

@@ -57,7 +57,7 @@ namespace FlexNA.Framework.Application.Interactive
             // 20-wide close and maximize button give 200 + 8 - 20 - 20 - 6 = 162.
             Rectangle titleBarRect = FlexMethods.GetScaledRectangle(absolutePositionClientBounds, flexWindow.Scale, flexWindow.Origin);
 
-            titleBarRect.X = (int)(titleBarRect.X - flexWindow.Frame.LeftEdgeSize);
+            titleBarRect.X = (int)(titleBarRect.X - flexWindow.Frame.LeftEdgeSize * flexWindow.Scale.X);
 
             titleBarRect.Width = (int)(
                 titleBarRect.Width + (int)((flexWindow.Frame.LeftEdgeSize + flexWindow.Frame.RightEdgeSize -
@@ -67,7 +67,7 @@ namespace FlexNA.Framework.Application.Interactive
                 6) * flexWindow.Scale.X)
                 );
 
-            titleBarRect.Y = (int)(titleBarRect.Y - flexWindow.Frame.TopEdgeSize);
+            titleBarRect.Y = (int)(titleBarRect.Y - flexWindow.Frame.TopEdgeSize * flexWindow.Scale.Y);
 
             titleBarRect.Height = (int)((flexWindow.Frame.TopEdgeSize) * flexWindow.Scale.Y);
 
