@@ -97,6 +97,21 @@ namespace FlexNA.Tests
                 a.Move(c.X, c.Y);
                 a.Move(300, 250);
                 Assert.Equal(1, leaves);
+
+                // Pressed by its capturer and held until the press look settles, it is released
+                // with the mouse and keeps only the highlight.
+                a.Move(c.X, c.Y);
+                captured.Press();
+                a.Press(c.X, c.Y);
+                a.Frames(30);
+                a.Release(c.X, c.Y);
+                a.Frames(30);
+                Assert.Equal(new Color(200, 200, 230), captured.Tint.Color);
+
+                // The capturer can be replaced, and detached.
+                captured.EffectCapturer = new Control(a.Screen);
+                captured.EffectCapturer = null;
+                Assert.False(captured.PassThroughInput);
             }
         }
 
@@ -331,6 +346,12 @@ namespace FlexNA.Tests
                 a.Release(slider.X + 5, grabY + 31);
                 Assert.Equal(bar.LargeChange + 31f / 124f, bar.Value, 2);
 
+                // A shorter bar keeps the value and places the slider on it again.
+                float value = bar.Value;
+                bar.Height = 100;
+                Assert.Equal(value, bar.Value, 4);
+                Assert.True(bar.SliderButton.Position.Y + bar.SliderButton.Height < bar.IncrementButton.Position.Y);
+
                 Assert.True(changes > 5);
             }
         }
@@ -359,6 +380,11 @@ namespace FlexNA.Tests
                 a.Frames();
                 Assert.True(items[3].Visible && items[3].Enabled);
                 Assert.False(items[4].Visible || items[4].Enabled);
+                // An item in view keeps the state its owner gives it.
+                items[1].Enabled = false;
+                a.Frames();
+                Assert.False(items[1].Enabled);
+                items[1].Enabled = true;
 
                 stack.VerticalScrollBar.Value = 1;
                 a.Frames();

@@ -89,8 +89,7 @@ namespace FlexNA.Framework.Application.Interactive
                     GetType().Name +
                     " without first calling Initialize()");
             }
-            // began and ended are never reset to false, so after the first End this check no
-            // longer fires and Begin can be called repeatedly.
+            // Begin clears ended and End clears began, so each Begin must be followed by an End.
             if (began && !ended)
             {
                 throw new InvalidOperationException(
@@ -104,6 +103,7 @@ namespace FlexNA.Framework.Application.Interactive
             this.Keyboard.CurrentState = Microsoft.Xna.Framework.Input.Keyboard.GetState();
             this.Mouse.CurrentState = Microsoft.Xna.Framework.Input.Mouse.GetState();
             began = true;
+            ended = false;
         }
 
         /// <summary>
@@ -139,6 +139,7 @@ namespace FlexNA.Framework.Application.Interactive
             this.Keyboard.PreviousState = this.Keyboard.CurrentState;
             this.Mouse.PreviousState = this.Mouse.CurrentState;
             ended = true;
+            began = false;
         }
     }
 }

@@ -133,9 +133,10 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             get { return effectCapturer; }
             set 
             {
-                // PassThroughInput must be set before effectCapturer is assigned, because the
-                // override refuses changes once a capturer is present.
-                this.PassThroughInput = true;
+                // The old capturer is let go first, because the PassThroughInput override refuses
+                // changes while a capturer is present. Input passes through while one is set.
+                effectCapturer = null;
+                this.PassThroughInput = value != null;
                 effectCapturer = value;
             }
         }
@@ -340,9 +341,6 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             {
                 base.OnMouseUp(e);
                 if (ButtonState == States.Released)
-                    return;
-                // A press animation that has already settled is left as it is.
-                if (pressEffectFinished)
                     return;
                 Release();
             }

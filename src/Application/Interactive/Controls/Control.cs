@@ -242,6 +242,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 			set 
 			{ 
 				backColor = value;
+				if (backColorTexture != null) { backColorTexture.Dispose(); }
 				backColorTexture = TextureCreationMethods.GetBlankTexture(FlexApp.CurrentGraphicsDevice, value, 1); 
 			}
 		}

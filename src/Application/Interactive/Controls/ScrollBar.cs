@@ -328,6 +328,8 @@ namespace FlexNA.Framework.Application.Interactive.Controls
         // Synchronize the positions and sizes of the bar and buttons when the size of the scrollbar changes.
         void ScrollBar_SizeChanged(object sender, EventArgs e)
         {
+            // The value is kept, so the slider is placed again on the resized bar.
+            float value = this.Value;
             switch (orientation)
             {
                 case ScrollBarOrientations.Horizontal:
@@ -362,6 +364,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
                         break;
                     }
             }
+            this.Value = value;
         }
 
         // Clicking on the scrollbar on either side of the slider button to align to a large scroll value.

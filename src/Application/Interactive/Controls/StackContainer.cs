@@ -30,6 +30,10 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 
         private StackOrientations orientation;
 
+        // The Enabled and Visible values of the items that culling hid, restored when they come
+        // back into view.
+        private Dictionary<Control, bool[]> culledItems = new Dictionary<Control, bool[]>();
+
         public StackOrientations Orientation
         {
             get
@@ -83,13 +87,11 @@ namespace FlexNA.Framework.Application.Interactive.Controls
                     {
                         // Out-of-view items are disabled as well as hidden, so they get no input
                         // until they scroll back into view.
-                        c.Enabled = false;
-                        c.Visible = false;
+                        cull(c);
                     }
                     else
                     {
-                        c.Enabled = true;
-                        c.Visible = true;
+                        uncull(c);
                     }
                 }
 
@@ -98,15 +100,36 @@ namespace FlexNA.Framework.Application.Interactive.Controls
                     if (c.Position.X + container.Position.X >= ClientWidth
                         || c.Position.X + c.Width + container.Position.X <= 0)
                     {
-                        c.Enabled = false;
-                        c.Visible = false;
+                        cull(c);
                     }
                     else
                     {
-                        c.Enabled = true;
-                        c.Visible = true;
+                        uncull(c);
                     }
                 }
+            }
+        }
+
+        private void cull(Control c)
+        {
+            if (!culledItems.ContainsKey(c))
+            {
+                culledItems.Add(c, new[] { c.Enabled, c.Visible });
+            }
+            c.Enabled = false;
+            c.Visible = false;
+        }
+
+        // An item in view keeps the state its owner gave it; only an item that culling hid is
+        // given its state back.
+        private void uncull(Control c)
+        {
+            bool[] state;
+            if (culledItems.TryGetValue(c, out state))
+            {
+                c.Enabled = state[0];
+                c.Visible = state[1];
+                culledItems.Remove(c);
             }
         }
 
