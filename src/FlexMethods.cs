@@ -87,7 +87,7 @@ namespace FlexNA.Framework
         
         public static Rectangle GetScaledRectangle(Rectangle source, Vector2 scale, Vector2 origin)
         {
-            return GetScaledRectangle(new Vector2((float)source.X, (float)source.Y), (float)source.Width, (float)source.Height, scale, origin);
+            return GetScaledRectangle(new Vector2(source.X, source.Y), source.Width, source.Height, scale, origin);
         }
         
         /// <summary>
@@ -113,7 +113,7 @@ namespace FlexNA.Framework
         public static Rectangle GetTransformedRectangle(Rectangle source, Matrix transform, bool normalize = true)
         {
             Rectangle result = source;
-            Vector2 points = Vector2.Transform(new Vector2((float)result.X, (float)result.Y), transform);
+            Vector2 points = Vector2.Transform(new Vector2(result.X, result.Y), transform);
             
             result.X = (int)points.X;
             result.Y = (int)points.Y;

@@ -13,12 +13,10 @@ namespace FlexNA.Framework {
         public int RangeInt32(int start, int end) {
             // Uses end + 1 rounded down, so end is included. For example, 1..6 interpolates in
             // [1,7) and yields 1 to 6; -3..3 yields -3 to 3.
-            int res = (int)Math.Floor(MathHelper.Lerp((float)start, (float)(end + 1), (float)rnd.NextDouble()));
-            return res;
+            return (int)Math.Floor(MathHelper.Lerp(start, end + 1, (float)rnd.NextDouble()));
         }
         public float RangeSingle(float start, float end) {
-            float res = MathHelper.Lerp(start, end, (float)rnd.NextDouble());
-            return res;
+            return MathHelper.Lerp(start, end, (float)rnd.NextDouble());
         }
     }
 }

@@ -89,14 +89,14 @@ namespace FlexNA.Framework.PostProcess
 
             // Pass 2: draw from rendertarget 1 into rendertarget 2,
             // using a shader to apply a horizontal gaussian blur filter.
-            SetBlurEffectParameters(1.0f / (float)renderTarget1.Width * Spread, 0);
+            SetBlurEffectParameters(1.0f / renderTarget1.Width * Spread, 0);
             DrawFullscreenQuad(spriteBatch, renderTarget1, renderTarget2,
                 FlexNA.Framework.Resources.Effects.GaussianBlur,
                 BufferTypes.BlurredHorizontally);
 
             // Pass 3: draw from rendertarget 2 back into rendertarget 1,
             // using a shader to apply a vertical gaussian blur filter.
-            SetBlurEffectParameters(0, 1.0f / (float)renderTarget1.Height * Spread);
+            SetBlurEffectParameters(0, 1.0f / renderTarget1.Height * Spread);
             DrawFullscreenQuad(spriteBatch, renderTarget2, renderTarget1,
                 FlexNA.Framework.Resources.Effects.GaussianBlur,
                 BufferTypes.BlurredBothWays);

@@ -196,7 +196,7 @@ namespace FlexNA.Framework.Application.Gaming
 
             if (ci.IsToggled)
             {
-                iconColor = (Color)(-ci.ToggledBackColor);
+                iconColor = -ci.ToggledBackColor;
             }
 
             if (ci.Associate.Visible && ci.Associate.Enabled)

@@ -148,7 +148,7 @@ namespace FlexNA.Framework.Application.Gaming
                 if (this.BoundingRectangle.Intersects(checkSprite.BoundingRectangle))
                 {
                     // Both sprites get the midpoint of their centres as the shared contact point.
-                    collisionOptions.CollisionPoint = checkSprite.collisionOptions.CollisionPoint = Vector2.SmoothStep(World.Position, checkSprite.World.Position, (float)0.5);
+                    collisionOptions.CollisionPoint = checkSprite.collisionOptions.CollisionPoint = Vector2.SmoothStep(World.Position, checkSprite.World.Position, 0.5f);
                     return true;
                 }
                 return false;

@@ -630,12 +630,12 @@ namespace FlexNA.Framework.Application.Interactive
                     if (Position.X < 0)
                         x = 0;
                     if (Position.X > FlexApp.CurrentGraphicsDevice.Viewport.Width)
-                        x = FlexApp.CurrentGraphicsDevice.Viewport.Width - (float)previousWidth;
+                        x = FlexApp.CurrentGraphicsDevice.Viewport.Width - previousWidth;
 
                     if (Position.Y < 0)
                         y = 0;
                     if (Position.Y > FlexApp.CurrentGraphicsDevice.Viewport.Height)
-                        y = FlexApp.CurrentGraphicsDevice.Viewport.Height - (float)previousHeight;
+                        y = FlexApp.CurrentGraphicsDevice.Viewport.Height - previousHeight;
                     Position = new Vector2(x, y);
 
                     Scale = previousScale;
@@ -855,7 +855,7 @@ namespace FlexNA.Framework.Application.Interactive
             // The close button is right-aligned to the client bounds and sits 2 px below the top
             // of the frame, above the client area. When maximized, it moves left by the right edge
             // size plus 2 px.
-            CloseButton.Position = new Vector2((float)(client_bounds.Width - CloseButton.Width), -Frame.TopEdgeSize + 2);
+            CloseButton.Position = new Vector2(client_bounds.Width - CloseButton.Width, -Frame.TopEdgeSize + 2);
             if (flexWindowState == FlexWindowStates.Maximized)
                 CloseButton.Position -= new Vector2(Frame.RightEdgeSize + 2, 0);
             CloseButton.Enabled = true;

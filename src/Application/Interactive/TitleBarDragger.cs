@@ -59,13 +59,12 @@ namespace FlexNA.Framework.Application.Interactive
 
             titleBarRect.X = (int)(titleBarRect.X - flexWindow.Frame.LeftEdgeSize * flexWindow.Scale.X);
 
-            titleBarRect.Width = (int)(
+            titleBarRect.Width =
                 titleBarRect.Width + (int)((flexWindow.Frame.LeftEdgeSize + flexWindow.Frame.RightEdgeSize -
                 ((flexWindow.CloseButton.Visible) ? flexWindow.CloseButton.Width : 0) -
                 ((flexWindow.MaximizeEnabled && flexWindow.MaximizeButton.Visible) ? flexWindow.MaximizeButton.Width : 0) -
                 ((flexWindow.MaximizeEnabled && flexWindow.RestoreButton.Visible) ? flexWindow.RestoreButton.Width : 0) -
-                6) * flexWindow.Scale.X)
-                );
+                6) * flexWindow.Scale.X);
 
             titleBarRect.Y = (int)(titleBarRect.Y - flexWindow.Frame.TopEdgeSize * flexWindow.Scale.Y);
 
@@ -91,7 +90,7 @@ namespace FlexNA.Framework.Application.Interactive
             {
 
                 //Make sure the user is playing around with the mouse and didn't just click near the close button
-                Point clickPointDist = new Point((int)(Math.Abs(mouse_position.X - mpm.PreviousMouseState.X)), (int)(Math.Abs(mouse_position.Y - mpm.PreviousMouseState.Y)));
+                Point clickPointDist = new Point(Math.Abs(mouse_position.X - mpm.PreviousMouseState.X), Math.Abs(mouse_position.Y - mpm.PreviousMouseState.Y));
                 bool dragMessageProcessed = false;
 
                 // Distance moved since the previous poll, not since the press.
@@ -131,8 +130,8 @@ namespace FlexNA.Framework.Application.Interactive
                     // release, whatever its state and whether or not the mouse moved, because &&
                     // binds tighter than ||.
                     flexWindow.Position = new Vector2(
-                        (float)mouse_position.X - dragDifference.X,
-                        (float)mouse_position.Y - dragDifference.Y);
+                        mouse_position.X - dragDifference.X,
+                        mouse_position.Y - dragDifference.Y);
 
                     isDragging = true;
                 }

@@ -43,7 +43,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             this.captionLabel.Width = this.Width;
             this.captionLabel.Height = this.Height;
             this.captionLabel.TextAlign = ContentAlignment.MiddleCenter;
-            this.captionLabel.BackColor = (FlexColor)Color.Transparent;
+            this.captionLabel.BackColor = Color.Transparent;
             // The caption colour is the negation of the default background, which keeps it
             // distinct from the background.
             this.captionLabel.ForeColor = -BackColor;
@@ -57,8 +57,8 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             // Highlight brightens the tint from white to a bluish grey; alpha has a zero rate, so
             // its channel is never restarted.
             HighlightEffect.TintTransition = new ColorTransition(
-                (FlexColor)Color.White,
-                (FlexColor)new Color(200, 200, 230),
+                Color.White,
+                new Color(200, 200, 230),
                 new FlexColor(.05f, .05f, .05f, 0));
             HighlightEffect.Enabled = true;
 
@@ -67,8 +67,8 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             // The press tint starts where the highlight tint ends and darkens further, so pressing
             // continues from the highlighted look.
             PressEffect.TintTransition = new ColorTransition(
-                (FlexColor)new Color(200, 200, 230),
-                (FlexColor)new Color(150, 150, 180),
+                new Color(200, 200, 230),
+                new Color(150, 150, 180),
                 new FlexColor(.05f, .05f, .05f, 0));
             PressEffect.Enabled = true;
 
@@ -196,7 +196,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
                 MouseEntered = true;
                 // When the capturer is already under the mouse, its highlight is already showing,
                 // so no highlight is started here.
-                if (EffectCapturer is Control && ((Control)EffectCapturer).mouseEntered)
+                if (EffectCapturer != null && EffectCapturer.mouseEntered)
                     return;
                 Highlight();
             }
@@ -247,7 +247,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             else
             {
                 base.OnMouseLeave(e);
-                if (EffectCapturer is Control && ((Control)EffectCapturer).mouseEntered)
+                if (EffectCapturer != null && EffectCapturer.mouseEntered)
                     return;
                 if (this.EffectCapturer is null)
                 {
@@ -386,8 +386,8 @@ namespace FlexNA.Framework.Application.Interactive.Controls
         {
             if (state == false)
             {
-                BackColor = (FlexColor)savedBackColor;
-                captionLabel.ForeColor = (FlexColor)savedForeColor;
+                BackColor = savedBackColor;
+                captionLabel.ForeColor = savedForeColor;
             }
             else if (state == true)
             {
@@ -405,8 +405,8 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             // The colours are saved only while off, so turning on twice keeps the untoggled ones.
             if (!toggled)
             {
-                savedBackColor = (Color)BackColor;
-                savedForeColor = (Color)captionLabel.ForeColor;
+                savedBackColor = BackColor;
+                savedForeColor = captionLabel.ForeColor;
             }
             if (state.HasValue)
             {

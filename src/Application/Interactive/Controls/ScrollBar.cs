@@ -186,7 +186,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
                         backgroundBarButton.CaptionLabel.Visible = false;
 
                         // Slider Button
-                        sliderButton.Width = (int)((float)backgroundBarButton.Width * 0.25f);
+                        sliderButton.Width = (int)(backgroundBarButton.Width * 0.25f);
                         sliderButton.Height = this.Height - (padding * 2);
                         sliderButton.CaptionLabel.Text = "|||";
                         sliderButton.CaptionLabel.FontScale = new Vector2(0.8f);
@@ -230,7 +230,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
 
                         // Slider Button
                         sliderButton.Width = this.Width - (padding * 2);
-                        sliderButton.Height = (int)((float)backgroundBarButton.Height * 0.25f);
+                        sliderButton.Height = (int)(backgroundBarButton.Height * 0.25f);
                         sliderButton.CaptionLabel.Font = Resources.Fonts.SegoeUISymbolRegular24pt;
                         sliderButton.CaptionLabel.Text = "≡";
                         sliderButton.CaptionLabel.FontOffset = new Vector2(3.5f, 7);
@@ -247,7 +247,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             incrementButton.BackColor = new FlexColor(150, 150, 150);
             backgroundBarButton.BackColor = new FlexColor(170, 170, 170);
             backgroundBarButton.HighlightEffect.Enabled = false;
-            backgroundBarButton.PressEffect.TintTransition = new ColorTransition((FlexColor)Color.White, new FlexColor(200, 200, 230), new FlexColor(0.1f, 0.1f, 0.1f));
+            backgroundBarButton.PressEffect.TintTransition = new ColorTransition(Color.White, new FlexColor(200, 200, 230), new FlexColor(0.1f, 0.1f, 0.1f));
             sliderButton.BackColor = new FlexColor(150, 150, 150);
 
             // Arrange buttons.
@@ -344,7 +344,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
                         backgroundBarButton.Height = this.Height - (padding * 2);
                         backgroundBarButton.Position = decrementButton.Position + new Vector2(decrementButton.Width, 0);
 
-                        sliderButton.Width = (int)((float)backgroundBarButton.Width * 0.25f);
+                        sliderButton.Width = (int)(backgroundBarButton.Width * 0.25f);
                         sliderButton.Height = this.Height - (padding * 2);
 
                         break;
@@ -359,7 +359,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
                         backgroundBarButton.Height = this.Height - decrementButton.Height - incrementButton.Height - (padding * 2);
                         backgroundBarButton.Position = decrementButton.Position + new Vector2(0, decrementButton.Height);
                         sliderButton.Width = this.Width - (padding * 2);
-                        sliderButton.Height = (int)((float)backgroundBarButton.Height * 0.25f);
+                        sliderButton.Height = (int)(backgroundBarButton.Height * 0.25f);
                       
                         break;
                     }

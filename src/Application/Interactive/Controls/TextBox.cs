@@ -65,7 +65,7 @@ namespace FlexNA.Framework.Application.Interactive.Controls
             inputTextLabel = new Label(screen);
             inputTextLabel.Width = ClientWidth;
             inputTextLabel.Height = ClientHeight;
-            inputTextLabel.BackColor = (FlexColor)Color.Transparent;
+            inputTextLabel.BackColor = Color.Transparent;
             inputTextLabel.PassThroughInput = true;
 
             inputTextLabel.TextChanged += inputTextLabel_TextChanged;
@@ -884,9 +884,9 @@ namespace FlexNA.Framework.Application.Interactive.Controls
                 e.Renderer2D.BeginRendering();
 
                 e.Renderer2D.RenderSetDestinationRectangle(new Rectangle((int)(selectionVisualPoint.X + inputTextLabel.Position.X),
-                                                                         (int)selectionVisualPoint.Y + CaretYOffset,
-                                                                         (int)selectionVisualWidth,
-                                                                         (int)caretHeight));
+                                                                         selectionVisualPoint.Y + CaretYOffset,
+                                                                         selectionVisualWidth,
+                                                                         caretHeight));
                 e.Renderer2D.RenderSetTint(new FlexColor(200, 200, 255));
                 e.Renderer2D.RenderTexture(Textures.WhiteFillTexture);
 
@@ -909,9 +909,9 @@ namespace FlexNA.Framework.Application.Interactive.Controls
                 e.Renderer2D.BeginRendering();
 
                 e.Renderer2D.RenderSetDestinationRectangle(new Rectangle((int)(caretDrawPoint.X + inputTextLabel.Position.X),
-                                                                         (int)caretDrawPoint.Y + CaretYOffset,
-                                                                         (int)caretWidth,
-                                                                         (int)caretHeight));
+                                                                         caretDrawPoint.Y + CaretYOffset,
+                                                                         caretWidth,
+                                                                         caretHeight));
                 e.Renderer2D.RenderSetTint(new FlexColor(50, 50, 50));
                 e.Renderer2D.RenderTexture(Textures.WhiteFillTexture);
 
